@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class LookAtCamera : MonoBehaviour
+{
+    private Transform mainCamera;
+
+    void Awake()
+    {
+        // Caching the main camera to avoid the expensive Camera.main lookup every frame.
+        mainCamera = Camera.main.transform;
+    }
+
+    void Update()
+    {
+        // Use the cached main camera reference to keep the text facing the camera.
+        transform.LookAt(mainCamera);
+    }
+}
