@@ -65,5 +65,6 @@ public class SendMsgToAllPlayer: NetworkBehaviour
                 }
             }
         }
+        chatManager.MessageReach(shooterName.ToString());
     }
 }

@@ -63,13 +63,13 @@ public class SpaceshipController : NetworkBehaviour
     public ParticleSystem Explotion;
     public ParticleSystem Expl;
     [Networked, SerializeField]
-    private NetworkString<_32> NetworkPlayerName { get; set; }
+    public NetworkString<_32> NetworkPlayerName { get; set; }
 
     [Networked]
     private float laserDamage { get; set; }
 
     [Networked, SerializeField]
-    private float health { get; set; }
+    public float health { get; set; }
 
     [SerializeField] public float MaxHealth;  // Maximum health of the spaceship
     [SerializeField] public UnityEngine.UI.Text healthBarText;  // Reference to the health bar text
@@ -422,7 +422,7 @@ public class SpaceshipController : NetworkBehaviour
 
         WWWForm form = new WWWForm();
         form.AddField("choosechar", Choosechar.ToString());
-        form.AddField("money", SLVL.ToString());
+        form.AddField("SLVL", SLVL.ToString());
         form.AddField("money", MONEYy.ToString());
         form.AddField("LASERLVL", LASERLVL.ToString());
         form.AddField("MAXHPLVL", MAXHPLVL.ToString());

@@ -20,10 +20,10 @@ public class SpaceshipMonster : NetworkBehaviour
     public float attackCooldown = 2f;
 
     /// <summary>
-    /// Synchronized over the network; starts at 100 and only TakeDamage lowers it.
+    /// Synchronized over the network; Start raises it to MaxHealth, and only TakeDamage lowers it.
     /// </summary>
     [Networked]
-    private float health { get; set; } = 100f;
+    public float health { get; set; } = 100f;
 
 
     private Transform closestSpaceship;
@@ -71,15 +71,16 @@ public class SpaceshipMonster : NetworkBehaviour
         // Cached once for the CrossFade calls below, which run only while LVL is 10 or less.
         anim = GetComponent<Animation>();
 
-        // Health itself is not raised here, so with LVL 1 health stays 100 against a MaxHealth of
-        // 110 and the bar starts at about 0.91.
+        // Health is raised to the full maximum, so with LVL 1 both are 110 and the bar starts
+        // full.
         MaxHealth = health + (10f * LVL); // Set max health based on initial health    
+        health = MaxHealth;
         UpdateUI();
     }
 
     public void AddLog(string log)
     {
-        
+        Debug.Log(log);
     }
 
     void Update()
@@ -170,7 +171,7 @@ public class SpaceshipMonster : NetworkBehaviour
         // NetworkTransform.Teleport call.
         GetComponent<NetworkTransform>().Teleport(newPosition, transform.rotation);
 
-        SpaceshipController spaceshipController = GetComponent<SpaceshipController>();              
+        SpaceshipController spaceshipController = closestSpaceship.GetComponent<SpaceshipController>();              
         if (spaceshipController != null)
         {
             // SendDetectedLog lets the message go out only once until StopFollowingSpaceship

@@ -18,7 +18,7 @@ public class StoneMonster : NetworkBehaviour
     /// Networked value; Start raises it to MaxHealth, and only TakeDamage lowers it after that.
     /// </summary>
     [Networked]
-    private float health { get; set; } = 100f;
+    public float health { get; set; } = 100f;
 
 
     public float detectionRange = 10f;
@@ -79,7 +79,7 @@ public class StoneMonster : NetworkBehaviour
     }
     public void AddLog(string log)
     {
-
+        Debug.Log(log);
     }
 
     void Update()
@@ -167,7 +167,7 @@ public class StoneMonster : NetworkBehaviour
             GetComponent<NetworkTransform>().Teleport(transform.position, transform.rotation);
         }
 
-        SpaceshipController spaceshipController = GetComponent<SpaceshipController>();
+        SpaceshipController spaceshipController = closestSpaceship.GetComponent<SpaceshipController>();
         if (spaceshipController != null)
         {
             // The detection message is sent once per pursuit; StopFollowingSpaceship clears the
