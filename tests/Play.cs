@@ -34,16 +34,19 @@ public static class Play
         }
     }
 
-    // Loads a scene of the example with fresh PlayerPrefs, the server on or off, and runs a frame.
-    public static void Scene(int index, bool serverOn = true)
+    // Loads a scene of the example with fresh PlayerPrefs (then those that before sets), the server
+    // on or off, and runs 0.1 s of it, as the example does.
+    public static void Scene(int index, bool serverOn = true, Action before = null)
     {
         Log = new StringWriter();
         Console.SetError(Log);
+        Engine.quitRequested = false;
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverOn ? (Server != null ? url : null) : "http://127.0.0.1:9");
         PlayerPrefs.DeleteAll();
+        before?.Invoke();
         Scenes.Register();
         Engine.LoadScene(index);
-        Engine.Step();
+        Engine.Run(0.1f);
     }
 
     // Starts from an empty scene that the test builds.
@@ -51,6 +54,7 @@ public static class Play
     {
         Log = new StringWriter();
         Console.SetError(Log);
+        Engine.quitRequested = false;
         Engine.scenes[9] = build;
         Engine.LoadScene(9);
     }
@@ -58,7 +62,7 @@ public static class Play
     // Runs the example's typed commands; returns what the last one printed.
     public static string Do(params string[] commands)
     {
-        return commands.Select(Host.Execute).Last();
+        return commands.Select(Host.Execute).ToArray().Last();
     }
 
     public static T Live<T>() where T : Component
@@ -66,10 +70,20 @@ public static class Play
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
+    // Registers a player through scene 0's register page.
     public static void Register(string email, string password, string name)
     {
-        Do("type LoginManager.RemailInput " + email, "type LoginManager.RpasswordInput " + password,
+        Do("click LoginManager.GoToRegisty", "type LoginManager.RemailInput " + email, "type LoginManager.RpasswordInput " + password,
             "type LoginManager.confirmpasswordInput " + password, "type LoginManager.playerNameInput " + name,
-            "type LoginManager.dateOfBirthInput 2000-01-01", "click LoginManager.OnRegistyButtonClick", "wait 0.1");
+            "type LoginManager.dateOfBirthInput 2000-01-01", "click LoginManager.OnRegistyButtonClick");
+    }
+
+    // Registers a player with that money and logs in from scene 0 with Enter: scene 1 is loaded.
+    public static void LoggedIn(string email, string name, float money)
+    {
+        Scene(0);
+        Register(email, "pw", name);
+        Server.Players[email]["money"] = money;
+        Do("type LoginManager.emailInput " + email, "type LoginManager.passwordInput pw", "key Return");
     }
 }
