@@ -70,6 +70,39 @@ public static class Play
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
+    // Scene 2 for a player with that ship and these saved levels (pairs of key and value); the ship is
+    // then moved far from the monsters and stopped, so that only what a test brings reaches it.
+    public static SpaceshipController Match(float choice, float level, string name = "Ann", params object[] levels)
+    {
+        Scene(2, true, () =>
+        {
+            PlayerPrefs.SetString("PlayerName", name);
+            PlayerPrefs.SetFloat("choosechar", choice);
+            PlayerPrefs.SetFloat("SLVL", level);
+            for (int i = 0; i < levels.Length; i += 2)
+            {
+                PlayerPrefs.SetFloat((string)levels[i], Convert.ToSingle(levels[i + 1]));
+            }
+        });
+        SpaceshipController ship = Live<SpaceshipController>();
+        ship.transform.position = new Vector3(10000, 0, 0);
+        Engine.Step();
+        return ship;
+    }
+
+    // Puts a monster of the scene that far ahead of the ship.
+    public static SpaceshipMonster Ahead(SpaceshipController ship, float distance)
+    {
+        SpaceshipMonster monster = Live<SpaceshipMonster>();
+        monster.transform.position = ship.transform.position + ship.transform.forward * distance;
+        return monster;
+    }
+
+    public static int Count<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().Length;
+    }
+
     // Registers a player through scene 0's register page.
     public static void Register(string email, string password, string name)
     {
