@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Fusion;
 using UnityEngine;
 using Xunit;
 
@@ -71,7 +72,7 @@ public static class Play
     }
 
     // Scene 2 for a player with that ship and these saved levels (pairs of key and value); the ship is
-    // then moved far from the monsters and stopped, so that only what a test brings reaches it.
+    // then moved far from the monsters, its log emptied, so that only what a test brings reaches it.
     public static SpaceshipController Match(float choice, float level, string name = "Ann", params object[] levels)
     {
         Scene(2, true, () =>
@@ -87,6 +88,7 @@ public static class Play
         SpaceshipController ship = Live<SpaceshipController>();
         ship.transform.position = new Vector3(10000, 0, 0);
         Engine.Step();
+        ship.logs.text = "";
         return ship;
     }
 
@@ -96,6 +98,12 @@ public static class Play
         SpaceshipMonster monster = Live<SpaceshipMonster>();
         monster.transform.position = ship.transform.position + ship.transform.forward * distance;
         return monster;
+    }
+
+    // Spawns scene 2's prefab of that name.
+    public static NetworkObject Spawn(string prefab, Vector3 at)
+    {
+        return Live<NetworkRunner>().Spawn(Scenes.prefabs.transform.Find(prefab).gameObject, at, Quaternion.identity);
     }
 
     public static int Count<T>() where T : Component
