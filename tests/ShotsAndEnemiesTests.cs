@@ -126,10 +126,10 @@ public class ShotsAndEnemiesTests
         SpaceshipController ship = Play.Match(0, 1);
         Vector3 start = ship.transform.position + new Vector3(0, 0, 100);
         StoneMonster stone = Monster<StoneMonster>("StoneMonster", start, 1);
-        StoneMonster far = Monster<StoneMonster>("StoneMonster", ship.transform.position + new Vector3(0, 0, -200), 1);
+        StoneMonster far = Monster<StoneMonster>("StoneMonster", ship.transform.position + new Vector3(0, 0, -400), 1);
         Play.Do("wait 1");
         Assert.InRange(Vector3.Distance(stone.transform.position, start), 20f, 22f);
-        Assert.Equal(ship.transform.position + new Vector3(0, 0, -200), far.transform.position);
+        Assert.Equal(ship.transform.position + new Vector3(0, 0, -400), far.transform.position);
         Assert.Equal("StoneMonster", stone.nameText.text);
         Assert.Equal("110.0", stone.healthText.text);
         Play.Do("wait 6");

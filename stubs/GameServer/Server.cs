@@ -45,8 +45,12 @@ namespace GameServer
                 HttpListenerContext context = listener.GetContext();
                 string path = context.Request.Url.AbsolutePath;
                 string body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
-                Dictionary<string, string> form = body.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('='))
-                    .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => WebUtility.UrlDecode(p.Length > 1 ? p[1] : ""));
+                var form = new Dictionary<string, string>();
+                foreach (string[] pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
+                {
+                    // A field posted twice keeps its last value.
+                    form[WebUtility.UrlDecode(pair[0])] = WebUtility.UrlDecode(pair.Length > 1 ? pair[1] : "");
+                }
                 byte[] answer;
                 lock (Players)
                 {
