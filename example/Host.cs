@@ -4,7 +4,6 @@
  * and prints what `show` and `list` ask for. The commands:
  *   click Type.Method [arg]      call what a button or dropdown of the scene calls
  *   type Type.field text         set an InputField's text, or a Slider, Toggle or Dropdown value
- * Each command but show and list then runs a few frames (0.1 s).
  *   key KeyCode [frames]         hold a key (Escape, Return, Space, W, S, A, D, Q, E, R, F, Z)
  *   mouse x y button [frames]    hold a mouse button (0 left, 1 right, 2 middle) at x, y
  *   look dx dy [frames]          move the mouse by dx, dy a frame
@@ -12,6 +11,7 @@
  *   show Type.field              print a Text's text, a value or an active flag; show PlayerPrefs.Key
  *   list Type                    print the live objects holding Type, with position
  *   quit
+ * Each command but show and list then runs a few frames (0.1 s), as a player's next look would.
  */
 using System;
 using System.Collections.Generic;

@@ -133,7 +133,7 @@ public class ShotsAndEnemiesTests
         Assert.Equal("StoneMonster", stone.nameText.text);
         Assert.Equal("110.0", stone.healthText.text);
         Play.Do("wait 6");
-        Assert.Equal(1, Regex.Matches(ship.logs.text, "Monster Detected Our Spaceship").Count);
+        Assert.Single(Regex.Matches(ship.logs.text, "Monster Detected Our Spaceship"));
         Assert.Contains("Damage Taken from Stone Monster LVL1", ship.logs.text);
         Assert.InRange(Lines("StoneMonster is attacking the spaceship!"), 1, 3);
         Object.Destroy(far.gameObject);

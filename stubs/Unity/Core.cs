@@ -58,11 +58,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Clone(original, parent, null, null);
@@ -201,10 +196,6 @@ namespace UnityEngine
         internal bool activeSelfField = true;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -213,11 +204,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
 
         public bool activeSelf
         {
@@ -432,16 +418,6 @@ namespace UnityEngine
         {
             get { return parentField; }
             set { SetParent(value, true); }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
         }
 
         public Vector3 lossyScale

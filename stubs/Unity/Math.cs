@@ -87,8 +87,6 @@ namespace UnityEngine
         }
 
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-        public override string ToString() { return $"({x:F2}, {y:F2})"; }
     }
 
     public struct Quaternion
@@ -160,8 +158,6 @@ namespace UnityEngine
 
         public static Quaternion operator *(Quaternion a, Quaternion b) { return From(Num.Quaternion.Concatenate(b.ToNumerics(), a.ToNumerics())); }
         public static Vector3 operator *(Quaternion q, Vector3 v) { return Vector3.From(Num.Vector3.Transform(v.ToNumerics(), q.ToNumerics())); }
-
-        public override string ToString() { return $"({x:F5}, {y:F5}, {z:F5}, {w:F5})"; }
     }
 
     public static class Mathf
@@ -201,12 +197,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            random = new System.Random(seed);
-        }
+        private static readonly System.Random random = new System.Random();
 
         // Both ends included, as in Unity.
         public static float Range(float min, float max)

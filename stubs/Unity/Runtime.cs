@@ -330,9 +330,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        private string playing;
-        public void CrossFade(string animation) { playing = animation; }
-        public bool IsPlaying(string animation) { return playing == animation; }
+        public void CrossFade(string animation) { }
     }
 
     public class Camera : Behaviour
