@@ -69,14 +69,9 @@ public class LoginTests
         Assert.Equal("Wrong email or password", Play.Do("type LoginManager.passwordInput nope", "key Return", "show LoginManager.messageText"));
         Play.Server.Players["cid@example.com"]["allowtoplay"] = 0;
         Assert.Equal("Wrong email or password", Play.Do("type LoginManager.passwordInput pw", "key Return", "show LoginManager.messageText"));
-        Environment("http://127.0.0.1:9");
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:9");
         Assert.Equal("Error: Cannot connect to destination host", Play.Do("key Return", "show LoginManager.messageText"));
         Assert.Equal(0, Engine.scene);
-    }
-
-    private static void Environment(string url)
-    {
-        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
     }
 
     [Fact]

@@ -39,10 +39,8 @@ public static class Play
     // on or off, and runs 0.1 s of it, as the example does.
     public static void Scene(int index, bool serverOn = true, Action before = null)
     {
-        Log = new StringWriter();
-        Console.SetError(Log);
-        Engine.quitRequested = false;
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverOn ? (Server != null ? url : null) : "http://127.0.0.1:9");
+        Fresh();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverOn && Server != null ? url : "http://127.0.0.1:9");
         PlayerPrefs.DeleteAll();
         before?.Invoke();
         Scenes.Register();
@@ -53,11 +51,16 @@ public static class Play
     // Starts from an empty scene that the test builds.
     public static void Empty(Action build)
     {
+        Fresh();
+        Engine.scenes[9] = build;
+        Engine.LoadScene(9);
+    }
+
+    private static void Fresh()
+    {
         Log = new StringWriter();
         Console.SetError(Log);
         Engine.quitRequested = false;
-        Engine.scenes[9] = build;
-        Engine.LoadScene(9);
     }
 
     // Runs the example's typed commands; returns what the last one printed.
