@@ -152,6 +152,7 @@ public class SpaceshipMonster : NetworkBehaviour
 
         if (closestSpaceship == null)
             return;
+        isFollowing = true;
 
         Vector3 direction = (closestSpaceship.position - transform.position).normalized;
         // MoveTowards never overshoots the target; with moveSpeed 3.5 and LVL 1 the monster covers

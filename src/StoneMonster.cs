@@ -143,6 +143,7 @@ public class StoneMonster : NetworkBehaviour
     {
         if (closestSpaceship == null)
             return;
+        isFollowing = true;
 
         // Calculate the direction towards the closest spaceship
         Vector3 direction = (closestSpaceship.position - transform.position).normalized;

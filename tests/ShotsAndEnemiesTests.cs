@@ -137,6 +137,12 @@ public class ShotsAndEnemiesTests
         Assert.Contains("Damage Taken from Stone Monster LVL1", ship.logs.text);
         Assert.InRange(Lines("StoneMonster is attacking the spaceship!"), 1, 3);
         Object.Destroy(far.gameObject);
+        Vector3 back = ship.transform.position;
+        ship.transform.position += new Vector3(0, 1000, 0);
+        Play.Do("wait 0.1");
+        ship.transform.position = back;
+        Play.Do("wait 0.1");
+        Assert.Equal(2, Regex.Matches(ship.logs.text, "Monster Detected Our Spaceship").Count);
 
         ship = Play.Match(0, 1);
         Monster<StoneMonster>("StoneMonster", ship.transform.position, 3);
@@ -173,6 +179,12 @@ public class ShotsAndEnemiesTests
         Assert.Equal(50f, shot.damage);
         Assert.Equal("SpaceshipMonster", shot.shooterName.ToString());
         Assert.Equal(200f, shot.GetComponent<Rigidbody>().velocity.magnitude, 2);
+        Assert.Single(Regex.Matches(ship.logs.text, "Monster Detected Our Spaceship"));
+        ship.transform.position += new Vector3(0, 1000, 0);
+        Play.Do("wait 0.1");
+        monster.transform.position = ship.transform.position;
+        Play.Do("wait 0.1");
+        Assert.Equal(2, Regex.Matches(ship.logs.text, "Monster Detected Our Spaceship").Count);
         Assert.True(monster.TakeDamage(1000, "Ann"));
         Assert.Equal(1, Play.Count<Coin>());
     }
