@@ -142,7 +142,7 @@ public static class Host
     }
 
     // Runs frames; a scene loaded on the way is told, and runs a frame so that its scripts start.
-    public static string Frames(int count)
+    private static string Frames(int count)
     {
         var told = new List<string>();
         for (int i = 0; i < count && !Engine.quitRequested; i++)
@@ -168,7 +168,7 @@ public static class Host
             .First(t => t.Name == name);
     }
 
-    public static Component Find(string typeName)
+    private static Component Find(string typeName)
     {
         Type type = TypeNamed(typeName);
         Component found = Object.FindObjectsOfType<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));

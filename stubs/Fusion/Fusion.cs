@@ -214,13 +214,8 @@ namespace Fusion
             NetworkObject networkObject = instance.GetComponent<NetworkObject>();
             networkObject.Runner = this;
             networkObject.InputAuthority = inputAuthority ?? PlayerRef.None;
-            SimulationBehaviour[] behaviours = instance.GetComponentsInChildren<SimulationBehaviour>(true);
-            foreach (NetworkBehaviour behaviour in behaviours.OfType<NetworkBehaviour>())
-            {
-                behaviour.Object = networkObject;
-            }
             onBeforeSpawned?.Invoke(this, networkObject);
-            Attach(behaviours);
+            Attach(instance.GetComponentsInChildren<SimulationBehaviour>(true));
             return networkObject;
         }
 
@@ -242,10 +237,7 @@ namespace Fusion
             }
             foreach (NetworkBehaviour behaviour in behaviours.OfType<NetworkBehaviour>())
             {
-                if (behaviour.Object == null)
-                {
-                    behaviour.Object = behaviour.GetComponentInParent<NetworkObject>();
-                }
+                behaviour.Object = behaviour.GetComponentInParent<NetworkObject>();
                 foreach (PropertyInfo property in behaviour.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     var changed = property.GetCustomAttribute<OnChangedRenderAttribute>();

@@ -417,7 +417,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentField; }
-            set { SetParent(value, true); }
         }
 
         public Vector3 lossyScale

@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
         public Vector3 size = Vector3.one;
 
@@ -73,25 +72,19 @@ namespace UnityEngine
     {
         internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
-        private static Collider[] Active()
-        {
-            return Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-                .OfType<Collider>().Where(c => !c.destroyed && c.enabled).ToArray();
-        }
-
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
-            return Active().Where(c => Vector3.Distance(c.bounds.ClosestPoint(position), position) <= radius).ToArray();
+            return Object.FindObjectsOfType<Collider>().Where(c => Vector3.Distance(c.bounds.ClosestPoint(position), position) <= radius).ToArray();
         }
 
         // Moves every rigidbody by its velocity, then tells the colliders that newly touch or part.
         internal static void Step()
         {
-            foreach (Rigidbody body in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Rigidbody>().ToArray())
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
             {
                 body.transform.position += body.velocity * Time.fixedDeltaTime;
             }
-            Collider[] colliders = Active();
+            Collider[] colliders = Object.FindObjectsOfType<Collider>();
             var touching = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
             {
@@ -323,9 +316,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Animation : Behaviour

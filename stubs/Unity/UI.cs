@@ -122,8 +122,7 @@ namespace UnityEngine.Video
 {
     public class VideoPlayer : Behaviour
     {
-        public bool isPlaying { get; private set; } = true;
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
     }
 }
 
