@@ -8,8 +8,10 @@
  *   mouse x y button [frames]    hold a mouse button (0 left, 1 right, 2 middle) at x, y
  *   look dx dy [frames]          move the mouse by dx, dy a frame
  *   wait seconds                 run the frames of that time
- *   show Type.field              print a Text's text, a value or an active flag; show PlayerPrefs.Key
+ *   show Type.field              print a Text's text, a value or an active flag; show PlayerPrefs.Key;
+ *                                show Type.a.b goes on from that value
  *   list Type                    print the live objects holding Type, with position
+ *   add Type [Type ...]          put a new object with those components into the running scene
  *   quit
  * Each command but show and list then runs a few frames (0.1 s), as a player's next look would.
  */
@@ -18,6 +20,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Fusion;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -115,17 +118,44 @@ public static class Host
                     return Describe(PlayerPrefs.Get(target[1]));
                 }
                 Type type = TypeNamed(target[0]);
-                return Describe(type.GetField(target[1], Members)?.IsStatic == true || type.GetProperty(target[1], Members)?.GetMethod.IsStatic == true
-                    ? Member(type, null, target[1]) : Member(Find(target[0]), target[1]));
+                object shown = type.GetField(target[1], Members)?.IsStatic == true || type.GetProperty(target[1], Members)?.GetMethod.IsStatic == true
+                    ? Member(type, null, target[1]) : Member(Find(target[0]), target[1]);
+                foreach (string name in target.Skip(2))
+                {
+                    shown = Member(shown.GetType(), shown, name);
+                }
+                return Describe(shown);
             case "list":
                 Type listed = TypeNamed(target[0]);
                 return string.Join("\n", Object.FindObjectsOfType<Component>().Where(c => listed.IsInstanceOfType(c))
                     .Select(c => c.name + " " + c.transform.position));
+            case "add":
+                return Add(words.Skip(1).Select(TypeNamed).ToArray());
             case "quit":
                 Engine.quitRequested = true;
                 return "";
         }
         return "error: unknown command " + words[0];
+    }
+
+    // A new object of the running scene holding those components, its inspector references given
+    // blanks as the scene builders give them, woken, and taken in by a running NetworkRunner.
+    private static string Add(Type[] components)
+    {
+        GameObject added = new GameObject(components.Last().Name);
+        added.SetActive(false);
+        foreach (Type type in components)
+        {
+            added.AddComponent(type);
+        }
+        Scenes.Fill(added);
+        added.SetActive(true);
+        NetworkRunner runner = Object.FindObjectOfType<NetworkRunner>();
+        if (added.GetComponent<NetworkObject>() != null && runner != null && runner.IsRunning)
+        {
+            runner.TakeIn(added);
+        }
+        return Frames(Settle);
     }
 
     private static string Join(string first, string second)

@@ -161,10 +161,10 @@ public class LoginTests
         Assert.StartsWith("Welcome Guest", Play.Server.SpokenText);
         Assert.Equal("playing output", Play.Do("show LoginManager1.audioSource"));
 
-        AudioSource played = null;
-        Play.Empty(() => played = new GameObject("Player").AddComponent<MP3Player>().audioSource = new GameObject("Speaker").AddComponent<AudioSource>());
-        Engine.Run(0.1f);
-        Assert.Equal("output", played.clip.name);
-        Assert.True(played.isPlaying);
+        Assert.Equal("playing output", Play.Do("add MP3Player", "show MP3Player.audioSource"));
+        Play.Scene(0, false);
+        Play.Log.GetStringBuilder().Clear();
+        Assert.Equal("stopped audioSource", Play.Do("add MP3Player", "show MP3Player.audioSource"));
+        Assert.Contains("Error: Cannot connect to destination host", Play.Log.ToString());
     }
 }

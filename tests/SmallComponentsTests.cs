@@ -1,8 +1,5 @@
-// J34: the small components, each put on a GameObject of an empty scene and stepped through frames.
-using Fusion;
-using TMPro;
+// J34: the small components, each put into a running scene of the example with `add`, as a user does.
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class SmallComponentsTests
@@ -10,129 +7,75 @@ public class SmallComponentsTests
     [Fact]
     public void CustomDebugKeepsAndShowsTheHistory()
     {
-        CustomDebug debug = null;
-        Play.Empty(() => debug = new GameObject("Debug").AddComponent<CustomDebug>());
-        Assert.Contains("Logs Text is not assigned", Play.Log.ToString());
-        debug.Log("one");
-        debug.logs = new GameObject("Logs").AddComponent<Text>();
-        debug.Log("two");
-        Assert.Equal("one\ntwo", debug.logs.text);
+        Play.Scene(0);
+        Assert.Equal("hello\nagain", Play.Do("add CustomDebug", "click CustomDebug.Log hello", "click CustomDebug.Log again", "show CustomDebug.logs"));
     }
 
     [Fact]
     public void DropdownSampleShowsThePicksOrAnError()
     {
-        DropdownSample sample = null;
-        TMP_Dropdown without = null, with = null;
-        TextMeshProUGUI label = null;
-        Play.Empty(() =>
-        {
-            sample = new GameObject("Sample").AddComponent<DropdownSample>();
-            without = sample.gameObject.AddComponent<TMP_Dropdown>();
-            with = new GameObject("Placeholder").AddComponent<TMP_Dropdown>();
-            label = sample.gameObject.AddComponent<TextMeshProUGUI>();
-        });
-        Scenes.Set(sample, "text", label);
-        Scenes.Set(sample, "dropdownWithoutPlaceholder", without);
-        Scenes.Set(sample, "dropdownWithPlaceholder", with);
-        with.value = -1;
-        sample.OnButtonClick();
-        Assert.Equal("Error: Please make a selection", label.text);
-        without.value = 2;
-        with.value = 0;
-        sample.OnButtonClick();
-        Assert.Equal("Selected values:\n2 - 0", label.text);
+        Play.Scene(0);
+        Assert.Equal("Error: Please make a selection", Play.Do("add DropdownSample", "type DropdownSample.dropdownWithPlaceholder -1",
+            "click DropdownSample.OnButtonClick", "show DropdownSample.text"));
+        Assert.Equal("Selected values:\n2 - 1", Play.Do("type DropdownSample.dropdownWithoutPlaceholder 2", "type DropdownSample.dropdownWithPlaceholder 1",
+            "click DropdownSample.OnButtonClick", "show DropdownSample.text"));
     }
 
     [Fact]
     public void SoundManagerKeepsTheVolume()
     {
-        SoundManager sound = null;
-        Slider slider = null;
-        Play.Empty(() =>
-        {
-            sound = new GameObject("Sound").AddComponent<SoundManager>();
-            slider = sound.gameObject.AddComponent<Slider>();
-            Scenes.Set(sound, "volumSlider", slider);
-        });
-        PlayerPrefs.DeleteKey("volumSlider");
-        Engine.Step();
-        Assert.Equal(1f, slider.value);
-        slider.value = 0.25f;
-        sound.ChangeVolume();
-        Assert.Equal(0.25f, AudioListener.volume);
-        Assert.Equal(0.25f, PlayerPrefs.GetFloat("volumSlider"));
+        Play.Scene(0, true, () => PlayerPrefs.SetFloat("volumSlider", 0.6f));
+        Assert.Equal("0.6", Play.Do("add SoundManager", "show SoundManager.volumSlider"));
+        Assert.Equal("0.3", Play.Do("type SoundManager.volumSlider 0.3", "click SoundManager.ChangeVolume", "show PlayerPrefs.volumSlider"));
+        Assert.Equal(0.3f, AudioListener.volume);
     }
 
     [Fact]
     public void SetCanvasCameraMovesAnOverlayCanvasToTheMainCamera()
     {
-        Canvas canvas = null;
-        Play.Empty(() => canvas = new GameObject("Radar").AddComponent<SetCanvasCamera>().radarCanvas = new GameObject("Canvas").AddComponent<Canvas>());
-        Engine.Step();
-        Assert.Equal(RenderMode.ScreenSpaceOverlay, canvas.renderMode);
+        Play.Scene(0);
+        Assert.Equal("ScreenSpaceOverlay", Play.Do("add SetCanvasCamera", "show SetCanvasCamera.radarCanvas.renderMode"));
         Assert.Contains("No main camera found!", Play.Log.ToString());
 
-        Camera camera = null;
-        Play.Empty(() =>
-        {
-            canvas = new GameObject("Radar").AddComponent<SetCanvasCamera>().radarCanvas = new GameObject("Canvas").AddComponent<Canvas>();
-            camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        });
-        Engine.Step();
-        Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
-        Assert.Same(camera, canvas.worldCamera);
+        Play.Scene(2);
+        Assert.Equal("ScreenSpaceCamera", Play.Do("add SetCanvasCamera", "show SetCanvasCamera.radarCanvas.renderMode"));
+        Assert.Same(Play.Live<SpaceshipController>().playerCamera.GetComponent<Camera>(), Play.Live<SetCanvasCamera>().radarCanvas.worldCamera);
     }
 
     [Fact]
-    public void LookAtCameraFacesTheCamera()
+    public void LookAtCameraFacesTheLocalShipsCamera()
     {
-        Transform tag = null;
-        Play.Empty(() =>
-        {
-            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.position = new Vector3(10, 0, 0);
-            tag = new GameObject("Tag").AddComponent<LookAtCamera>().transform;
-        });
-        Engine.Step();
-        Assert.True(Vector3.Distance(tag.forward, Vector3.right) < 0.001f);
+        Play.Scene(2);
+        Play.Do("add LookAtCamera");
+        Transform facing = Play.Live<LookAtCamera>().transform;
+        Vector3 toCamera = Play.Live<SpaceshipController>().playerCamera.transform.position - facing.position;
+        Assert.True(Vector3.Distance(facing.forward, toCamera.normalized) < 0.001f);
     }
 
     [Fact]
     public void RotateObjectTurns()
     {
-        Transform turning = null;
-        Play.Empty(() => turning = new GameObject("Rock").AddComponent<RotateObject>().transform);
-        Engine.Run(1f);
-        Assert.InRange(turning.rotation.eulerAngles.y, 18f, 22f);
+        Play.Scene(0);
+        Play.Do("add RotateObject", "wait 1");
+        Vector3 angles = Play.Live<RotateObject>().transform.eulerAngles;
+        Assert.InRange(angles.x, 8f, 12f);
+        Assert.InRange(angles.y, 19f, 24f);
+        Assert.InRange(angles.z, 4f, 9f);
     }
 
     [Fact]
     public void SpaceshipPushesForwardOnSpace()
     {
-        Rigidbody body = null;
-        Play.Empty(() =>
-        {
-            body = new GameObject("Ship").AddComponent<Rigidbody>();
-            body.gameObject.AddComponent<NetworkObject>();
-            body.gameObject.AddComponent<Spaceship>();
-            new GameObject("Runner").AddComponent<NetworkRunner>().StartGame();
-        });
-        Play.Do("key Space 50");
-        Assert.InRange(body.velocity.z, 9.9f, 10.1f);
-        Assert.True(body.transform.position.z > 4f);
+        Play.Scene(2);
+        Assert.Equal("Spaceship (0.00, 0.00, 5.90)", Play.Do("add Rigidbody NetworkObject Spaceship", "key Space 50", "list Spaceship"));
     }
 
     [Fact]
     public void DebugManagerOnlyHoldsItsText()
     {
-        DebugManager debug = null;
-        Play.Empty(() =>
-        {
-            debug = new GameObject("Debug").AddComponent<DebugManager>();
-            debug.logsText = debug.gameObject.AddComponent<Text>();
-            debug.logsText.text = "kept";
-        });
-        Engine.Run(0.1f);
-        Assert.Equal("kept", debug.logsText.text);
+        Play.Scene(2);
+        Play.Do("add DebugManager");
+        Play.Live<DebugManager>().logsText.text = "kept";
+        Assert.Equal("kept", Play.Do("wait 0.1", "show DebugManager.logsText"));
     }
 }

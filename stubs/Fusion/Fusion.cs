@@ -210,7 +210,12 @@ namespace Fusion
                 Debug.LogError("Spawn: the prefab is not a NetworkObject");
                 return null;
             }
-            GameObject instance = Instantiate(prefab, position ?? prefab.transform.position, rotation ?? prefab.transform.rotation);
+            return TakeIn(Instantiate(prefab, position ?? prefab.transform.position, rotation ?? prefab.transform.rotation), inputAuthority, onBeforeSpawned);
+        }
+
+        // Takes an object of the scene into the match as Spawn takes a prefab's copy (for the host).
+        public NetworkObject TakeIn(GameObject instance, PlayerRef? inputAuthority = null, OnBeforeSpawned onBeforeSpawned = null)
+        {
             NetworkObject networkObject = instance.GetComponent<NetworkObject>();
             networkObject.Runner = this;
             networkObject.InputAuthority = inputAuthority ?? PlayerRef.None;
