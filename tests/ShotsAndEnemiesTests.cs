@@ -97,6 +97,21 @@ public class ShotsAndEnemiesTests
     }
 
     [Fact]
+    public void TheBigLaserOfATurnedShipHurtsAlongItsNoseAndNotAlongWorldZ()
+    {
+        SpaceshipController ship = Play.Match(0, 1);
+        Play.Do("look 3 0 10");
+        Assert.InRange(ship.transform.eulerAngles.y, 20f, 90f);
+        SpaceshipMonster ahead = Play.Ahead(ship, 50);
+        StoneMonster alongZ = Monster<StoneMonster>("StoneMonster", ship.laserSpawnPoint.position + new Vector3(0, 0, 50), 1);
+        ahead.enabled = alongZ.enabled = false;
+        ahead.health = alongZ.health = 10000;
+        Play.Do("key Z", "wait 1");
+        Assert.InRange(ahead.health, 8700f, 9300f);
+        Assert.Equal(10000f, alongZ.health);
+    }
+
+    [Fact]
     public void TheNuclearExplosionHurtsByDistanceBandEverySecondThenGoes()
     {
         Play.Match(0, 1);

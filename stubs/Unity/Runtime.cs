@@ -14,13 +14,34 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector3 size = Vector3.one;
 
+        // The world box around the box turned with the object.
         public Bounds bounds
         {
             get
             {
-                Vector3 scale = transform.lossyScale;
-                return new Bounds(transform.position, Vector3.Scale(size, new Vector3(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z))));
+                Vector3[] axes = HalfAxes();
+                Func<Func<Vector3, float>, float> extent = part => 2 * axes.Sum(axis => Math.Abs(part(axis)));
+                return new Bounds(transform.position, new Vector3(extent(v => v.x), extent(v => v.y), extent(v => v.z)));
             }
+        }
+
+        // The box's half edges in the world: its size scaled by lossyScale, turned with the object.
+        private Vector3[] HalfAxes()
+        {
+            Vector3 half = Vector3.Scale(size, transform.lossyScale) * 0.5f;
+            Quaternion turn = transform.rotation;
+            return new[] { turn * new Vector3(half.x, 0, 0), turn * new Vector3(0, half.y, 0), turn * new Vector3(0, 0, half.z) };
+        }
+
+        // Separating-axis test of the two turned boxes: the face normals of each and their edges' crosses.
+        internal bool Overlaps(Collider other)
+        {
+            Vector3[] mine = HalfAxes();
+            Vector3[] theirs = other.HalfAxes();
+            Vector3[] all = mine.Concat(theirs).ToArray();
+            Vector3 between = other.transform.position - transform.position;
+            return all.Concat(mine.SelectMany(a => theirs.Select(b => Vector3.Cross(a, b))))
+                .All(axis => Math.Abs(Vector3.Dot(between, axis)) <= all.Sum(half => Math.Abs(Vector3.Dot(half, axis))));
         }
     }
 
@@ -90,7 +111,7 @@ namespace UnityEngine
             {
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
-                    if (colliders[i].gameObject != colliders[j].gameObject && colliders[i].bounds.Intersects(colliders[j].bounds))
+                    if (colliders[i].gameObject != colliders[j].gameObject && colliders[i].Overlaps(colliders[j]))
                     {
                         touching.Add((colliders[i], colliders[j]));
                     }
