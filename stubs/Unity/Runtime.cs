@@ -19,9 +19,12 @@ namespace UnityEngine
         {
             get
             {
-                Vector3[] axes = HalfAxes();
-                Func<Func<Vector3, float>, float> extent = part => 2 * axes.Sum(axis => Math.Abs(part(axis)));
-                return new Bounds(transform.position, new Vector3(extent(v => v.x), extent(v => v.y), extent(v => v.z)));
+                Vector3 extents = Vector3.zero;
+                foreach (Vector3 half in HalfAxes())
+                {
+                    extents += new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z));
+                }
+                return new Bounds(transform.position, extents * 2);
             }
         }
 
