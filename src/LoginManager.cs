@@ -139,7 +139,7 @@ public class LoginManager : MonoBehaviour
 
     public void Load()
     {
-        volumSlider.value = PlayerPrefs.GetFloat("volumSlider");
+        volumSlider.value = PlayerPrefs.GetFloat("volumSlider", 1f);
     }
 
 
@@ -451,8 +451,11 @@ public class LoginManager : MonoBehaviour
                 {
                     if (playerData.allowtoplay == 1)
                     {
-                        PlayerPrefs.SetString("Username", emailInput.text);
-                        PlayerPrefs.SetString("Password", passwordInput.text);
+                        if (saveCredentialsToggle.isOn)
+                        {
+                            PlayerPrefs.SetString("Username", emailInput.text);
+                            PlayerPrefs.SetString("Password", passwordInput.text);
+                        }
                         PlayerPrefs.SetString("PlayerName", playerData.playername);
                         PlayerPrefs.SetFloat("Money", playerData.money);
                         PlayerPrefs.SetFloat("LASERLVL", playerData.LASERLVL);

@@ -211,7 +211,7 @@ public class LoginManager1 : MonoBehaviour
     public void BuyNowPressed()
     {
         float money_calc1 = PlayerPrefs.GetFloat("Money");
-        if (money_calc1 > (TheSelectedLVL * 100))
+        if (money_calc1 >= (TheSelectedLVL * 100))
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - (TheSelectedLVL * 100));
             string savedShipData = PlayerPrefs.GetString("AllShipBuyChecker");
@@ -670,7 +670,7 @@ public class LoginManager1 : MonoBehaviour
 
     public void Load()
     {
-        volumSlider.value = PlayerPrefs.GetFloat("volumSlider");
+        volumSlider.value = PlayerPrefs.GetFloat("volumSlider", 1f);
     }
 
     public void gotoESC()
@@ -997,7 +997,7 @@ public class LoginManager1 : MonoBehaviour
         float money_calc1 = PlayerPrefs.GetFloat("Money");
         float DAMAGELVL = PlayerPrefs.GetFloat("DAMAGELVL");
         float DAMAGELVL_money = 20 + DAMAGELVL * 10;
-        if (money_calc1 > DAMAGELVL_money)
+        if (money_calc1 >= DAMAGELVL_money)
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - DAMAGELVL_money);
             PlayerPrefs.SetFloat("DAMAGELVL", DAMAGELVL + 1);
@@ -1010,7 +1010,7 @@ public class LoginManager1 : MonoBehaviour
         float money_calc1 = PlayerPrefs.GetFloat("Money");
         float LASERLVL = PlayerPrefs.GetFloat("LASERLVL");
         float LASERLVL_money = 20 + LASERLVL * 10;
-        if (money_calc1 > LASERLVL_money)
+        if (money_calc1 >= LASERLVL_money)
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - LASERLVL_money);
             PlayerPrefs.SetFloat("LASERLVL", LASERLVL + 1);
@@ -1023,7 +1023,7 @@ public class LoginManager1 : MonoBehaviour
         float money_calc1 = PlayerPrefs.GetFloat("Money");
         float MAXHPLVL = PlayerPrefs.GetFloat("MAXHPLVL");
         float MAXHPLVL_money = 20 + MAXHPLVL * 10;
-        if (money_calc1 > MAXHPLVL_money)
+        if (money_calc1 >= MAXHPLVL_money)
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - MAXHPLVL_money);
             PlayerPrefs.SetFloat("MAXHPLVL", MAXHPLVL + 1);
@@ -1036,7 +1036,7 @@ public class LoginManager1 : MonoBehaviour
         float money_calc1 = PlayerPrefs.GetFloat("Money");
         float LASERSPEEDLVL = PlayerPrefs.GetFloat("LASERSPEEDLVL");
         float LASERSPEEDLVL_money = 20 + LASERSPEEDLVL * 10;
-        if (money_calc1 > LASERSPEEDLVL_money)
+        if (money_calc1 >= LASERSPEEDLVL_money)
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - LASERSPEEDLVL_money);
             PlayerPrefs.SetFloat("LASERSPEEDLVL", LASERSPEEDLVL + 1);
@@ -1049,7 +1049,7 @@ public class LoginManager1 : MonoBehaviour
         float money_calc1 = PlayerPrefs.GetFloat("Money");
         float SPEEDLVL = PlayerPrefs.GetFloat("SPEEDLVL");
         float SPEEDLVL_money = 20 + SPEEDLVL * 10;
-        if (money_calc1 > SPEEDLVL_money)
+        if (money_calc1 >= SPEEDLVL_money)
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - SPEEDLVL_money);
             PlayerPrefs.SetFloat("SPEEDLVL", SPEEDLVL + 1);
@@ -1062,7 +1062,7 @@ public class LoginManager1 : MonoBehaviour
         float money_calc1 = PlayerPrefs.GetFloat("Money");
         float ENERGYLVL = PlayerPrefs.GetFloat("ENERGYLVL");
         float ENERGYLVL_money = 20 + ENERGYLVL * 10;
-        if (money_calc1 > ENERGYLVL_money)
+        if (money_calc1 >= ENERGYLVL_money)
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - ENERGYLVL_money);
             PlayerPrefs.SetFloat("ENERGYLVL", ENERGYLVL + 1);
@@ -1075,7 +1075,7 @@ public class LoginManager1 : MonoBehaviour
         float money_calc1 = PlayerPrefs.GetFloat("Money");
         float RELODINGLVL = PlayerPrefs.GetFloat("RELODINGLVL");
         float RELODINGLVL_money = 20 + RELODINGLVL * 10;
-        if (money_calc1 > RELODINGLVL_money)
+        if (money_calc1 >= RELODINGLVL_money)
         {
             PlayerPrefs.SetFloat("Money", money_calc1 - RELODINGLVL_money);
             PlayerPrefs.SetFloat("RELODINGLVL", RELODINGLVL + 1);

@@ -27,7 +27,7 @@ public class SoundManager : MonoBehaviour
     }
     public void Load()
     {
-        volumSlider.value = PlayerPrefs.GetFloat("volumSlider");
+        volumSlider.value = PlayerPrefs.GetFloat("volumSlider", 1f);
     }
 
 }

@@ -268,7 +268,7 @@ public class SpaceshipController : NetworkBehaviour
 
     public void Load()
     {
-        volumSlider.value = PlayerPrefs.GetFloat("volumSlider");
+        volumSlider.value = PlayerPrefs.GetFloat("volumSlider", 1f);
     }
 
     public void gotoESC()

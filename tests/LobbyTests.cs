@@ -84,10 +84,10 @@ public class LobbyTests
         }
         Assert.Equal(money, Play.Server.Players["gus@example.com"]["money"]);
 
-        PlayerPrefs.SetFloat("Money", 40);
+        PlayerPrefs.SetFloat("Money", 39);
         Play.Do("click LoginManager1.AddDAMAGELVL");
         Assert.Equal(2f, PlayerPrefs.GetFloat("DAMAGELVL"));
-        Assert.Equal(40f, PlayerPrefs.GetFloat("Money"));
+        Assert.Equal(39f, PlayerPrefs.GetFloat("Money"));
     }
 
     [Fact]

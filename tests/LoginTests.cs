@@ -57,6 +57,7 @@ public class LoginTests
         Assert.Equal(3f, PlayerPrefs.GetFloat("DAMAGELVL"));
         Assert.Equal(1f, PlayerPrefs.GetFloat("SLVL"));
         Assert.Equal("2-1-1*", PlayerPrefs.GetString("AllShipBuyChecker"));
+        Assert.False(PlayerPrefs.HasKey("Password"));
     }
 
     [Fact]
