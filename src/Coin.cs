@@ -36,7 +36,7 @@ public class Coin : NetworkBehaviour
 
             // The coin is removed even when the Player-tagged object has no SpaceshipController,
             // so no coins are credited in that case.
-            Destroy(gameObject); 
+            Runner.Despawn(Object); 
         }
     }
 
@@ -51,7 +51,7 @@ public class Coin : NetworkBehaviour
                 player.AddCoins(coinValue); 
             }
 
-            Destroy(gameObject);
+            Runner.Despawn(Object);
         }
     }
 }

@@ -2,8 +2,8 @@
  * A networked projectile that damages whatever ship or monster it hits and writes the outcome to
  * both the target's and the shooter's logs. The spawner calls SetDamage to store base damage and
  * the shooter's name in networked state. Unity collision and trigger callbacks both route into
- * HandleCollision, which checks each of three damageable components in turn. Every hit schedules
- * the laser's despawn half a second later.
+ * HandleCollision, which checks each of three damageable components in turn. The first hit
+ * schedules the laser's despawn half a second later.
  */
 using Fusion;
 using System.Collections;
@@ -44,8 +44,9 @@ public class Laser : NetworkBehaviour
 
     private void HandleCollision(GameObject other)
     {
-        // A laser touching the object named after its shooter does nothing and is not despawned.
-        if (other.name == shooterName.ToString())
+        // A laser that has hit already does nothing more; one touching the object named after its
+        // shooter does nothing and is not despawned.
+        if (hasHit || other.name == shooterName.ToString())
         {
            
             return;
@@ -96,6 +97,7 @@ public class Laser : NetworkBehaviour
                 Debug.LogError("Shooter GameObject not found!");
             }
 
+            hasHit = true;
             // Despawn is delayed 0.5 s, so the laser object stays in the scene for that time after
             // a hit.
             StartCoroutine(DespawnAfterDelay(0.5f));
@@ -145,6 +147,7 @@ public class Laser : NetworkBehaviour
                 Debug.Log("Shooter GameObject not found!");
             }
 
+            hasHit = true;
             StartCoroutine(DespawnAfterDelay(0.5f));
         }
 
@@ -188,6 +191,7 @@ public class Laser : NetworkBehaviour
                 Debug.Log("Shooter GameObject not found!");
             }
 
+            hasHit = true;
             StartCoroutine(DespawnAfterDelay(0.5f));
         }
     }

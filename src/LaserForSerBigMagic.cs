@@ -66,6 +66,8 @@ public class LaserForSerBigMagic : NetworkBehaviour
 
     private void ApplyDamageToAllInLaser()
     {
+        // A collider destroyed inside the beam gets no trigger exit, so it is dropped here.
+        objectsInLaser.RemoveAll(other => other == null);
         foreach (Collider other in objectsInLaser)
         {
             ApplyDamage(other);

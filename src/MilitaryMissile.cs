@@ -14,6 +14,7 @@ public class MilitaryMissile : NetworkBehaviour
     public GameObject ExplPrefab;
 
     private NetworkObject target;
+    private bool hasHit;
     private Rigidbody rb;
 
     public void SetMissileProperties(float damageValue, string shooter, NetworkObject targetObject)
@@ -53,7 +54,7 @@ public class MilitaryMissile : NetworkBehaviour
     {
 
         NetworkObject monsterObject = other.GetComponent<NetworkObject>();
-        if (monsterObject == null)
+        if (monsterObject == null || hasHit)
         {
             return;
         }
@@ -67,6 +68,7 @@ public class MilitaryMissile : NetworkBehaviour
         SpaceshipController player = other.GetComponent<SpaceshipController>();
         if (player != null)
         {
+            hasHit = true;
             ApplyDamageToSpaceship(player);
         }
 
@@ -74,6 +76,7 @@ public class MilitaryMissile : NetworkBehaviour
         StoneMonster StoneMonster = other.GetComponent<StoneMonster>();
         if (StoneMonster != null)
         {
+            hasHit = true;
             ApplyDamageToMonster(StoneMonster);
         }
 
@@ -81,6 +84,7 @@ public class MilitaryMissile : NetworkBehaviour
         SpaceshipMonster SpaceshipMonster = other.GetComponent<SpaceshipMonster>();
         if (SpaceshipMonster != null)
         {
+            hasHit = true;
             ApplyDamageToMonster1(SpaceshipMonster);
         }
     }
@@ -224,7 +228,7 @@ public class MilitaryMissile : NetworkBehaviour
     }
 
 
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     private void RPC_MiniExolption()
     {
         NetworkTransform networkTransformComponent = GetComponent<NetworkTransform>();
@@ -248,7 +252,7 @@ public class MilitaryMissile : NetworkBehaviour
         NetworkObject networkObject = GetComponent<NetworkObject>();
         NetworkTransform networkTransformComponent = GetComponent<NetworkTransform>();
 
-        if (networkObject == null)
+        if (networkObject == null || !Object.HasStateAuthority)
         {
             yield break;
         }

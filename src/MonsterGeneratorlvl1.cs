@@ -10,7 +10,7 @@ public class MonsterGeneratorlvl1 : NetworkBehaviour
     public Collider spawnArea;
     public bool isPlayerInside = false;
 
-    void Start()
+    public override void Spawned()
     {
         //rpc call for spawning 4 monster for start.
         Vector3 spawnPosition = GetRandomPositionWithinCollider();
@@ -69,7 +69,7 @@ public class MonsterGeneratorlvl1 : NetworkBehaviour
         return new Vector3(x, y, z);
     }
 
-    [Rpc(RpcSources.StateAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     private void RPC_SpawnMonster(Vector3 spawnPosition)
     {
         Debug.Log($"RPC called to spawn monster at position: {spawnPosition}");

@@ -35,7 +35,7 @@ public class NuclearExplosion : NetworkBehaviour
         else
         {
             Debug.Log($"[NuclearExplosion] Explosion ended after {explosionDuration} seconds.");
-            Destroy(gameObject);
+            Runner.Despawn(Object);
         }
     }
 
@@ -52,7 +52,7 @@ public class NuclearExplosion : NetworkBehaviour
             if (networkObject != null)
             {
                 float distance = Vector3.Distance(comp.transform.position, explosionPosition);
-                float randomValue = Random.Range(0, distance); // Random value between 0 and the distance
+                float randomValue = Random.Range(0, radius - distance); // Random value between 0 and the distance left to the radius's edge
                 int damageAmount = 0;
 
                 if (distance <= 500)

@@ -3,7 +3,7 @@
  * turns toward it while it is inside detectionRange, and fires a level-scaled laser when it is
  * inside attackRange and the cooldown has passed. LVL raises max health, movement and turn speed,
  * laser damage and laser speed. Lasers and coins are spawned through RPCs that the state authority
- * sends to all peers. TakeDamage takes incoming hits; when health reaches zero it drops a coin,
+ * sends to itself alone. TakeDamage takes incoming hits; when health reaches zero it drops a coin,
  * plays the death clip and despawns the object after one second.
  */
 using Fusion;
@@ -205,8 +205,8 @@ public class SpaceshipMonster : NetworkBehaviour
 
     private void AttackSpaceship()
     {
-        // The Rpc attribute limits sending to the state authority and delivers the call to every
-        // peer.
+        // The Rpc attribute limits sending to the state authority and delivers the call to it
+        // alone.
         RPC_FireLaser();
         if (LVL <= 10) // for performance issue, due to build has a limit of 150 networkobj/player, i set 'attacked anim' max to LVL10. LVL10+ will be just a 'cube that runff'
         {
@@ -217,7 +217,7 @@ public class SpaceshipMonster : NetworkBehaviour
         Debug.Log("SpaceshipMonster is attacking the spaceship!");
     }
 
-    [Rpc(RpcSources.StateAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     private void RPC_FireLaser()
     {
         if (laserPrefab == null || laserSpawnPoint == null)
@@ -259,7 +259,7 @@ public class SpaceshipMonster : NetworkBehaviour
     /// <summary>
     /// Drops one coin at the laser spawn point, which serves as the drop position.
     /// </summary>
-    [Rpc(RpcSources.StateAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     private void RPC_Coin()
     {
         // Spawn a coin at the spawnpoint position and rotation
@@ -292,11 +292,13 @@ public class SpaceshipMonster : NetworkBehaviour
     /// </summary>
     public bool TakeDamage(float damageAmount, string shooterName)
     {
+        if (health <= 0)
+            return true;
         health -= damageAmount;
         UpdateHealthBar();
 
-        // Every call that leaves health at or below zero takes this branch, including a hit that
-        // arrives during the despawn delay, which drops another coin and starts another despawn.
+        // Only the hit that takes health to zero or below gets here; a later hit during the
+        // despawn delay returns above, so no other coin drops and no other despawn starts.
         if (health <= 0)
         {
             RPC_Coin();

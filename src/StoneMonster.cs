@@ -3,7 +3,7 @@
  * object, closes in while that object is within detectionRange, and shoots once it is within
  * attackRange and attackCooldown has passed. It starts at full health, turns only about the
  * vertical axis, grows its lasers with level and drops coins in pairs, with more pairs at higher
- * levels. Shots and coin drops are RPCs from the state authority to all peers. TakeDamage despawns
+ * levels. Shots and coin drops are RPCs from the state authority to itself alone. TakeDamage despawns
  * the object one second after health reaches zero.
  */
 using Fusion;
@@ -203,7 +203,7 @@ public class StoneMonster : NetworkBehaviour
 
     private void AttackSpaceship()
     {
-        // Sending is limited to the state authority, and the call runs on all peers.
+        // Sending is limited to the state authority, and the call runs there alone.
         RPC_FireLaser();
 
         if (LVL <= 10) // for performance issue, due to build has a limit of 150 networkobj/player, i set 'attacked anim' max to LVL10. LVL10+ will be just a 'cube that runff'
@@ -215,7 +215,7 @@ public class StoneMonster : NetworkBehaviour
         Debug.Log("StoneMonster is attacking the spaceship!");
     }
 
-    [Rpc(RpcSources.StateAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     private void RPC_FireLaser()
     {
         if (laserPrefab == null || laserSpawnPoint == null)
@@ -260,7 +260,7 @@ public class StoneMonster : NetworkBehaviour
     /// <summary>
     /// Spawns one coin at the laser spawn point with this monster's input authority.
     /// </summary>
-    [Rpc(RpcSources.StateAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     private void RPC_Coin()
     {
         // Spawn a coin at the spawnpoint position and rotation
@@ -292,11 +292,13 @@ public class StoneMonster : NetworkBehaviour
     /// </summary>
     public bool TakeDamage(float damageAmount, string shooterName)
     {
+        if (health <= 0)
+            return true;
         health -= damageAmount;
         UpdateHealthBar();
 
-        // Any hit that leaves health at or below zero enters this branch, including one during the
-        // despawn delay, which drops coins again and starts another despawn.
+        // Only the hit that takes health to zero or below enters this branch; a later hit during
+        // the despawn delay returns above, so coins drop once and one despawn starts.
         if (health <= 0)
         {
             // One loop per ten whole levels, at least one, with two coins each: LVL 5 gives 2

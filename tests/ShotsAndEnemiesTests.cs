@@ -32,7 +32,12 @@ public class ShotsAndEnemiesTests
         SpaceshipController ship = Play.Match(0, 1);
         SpaceshipMonster monster = Play.Live<SpaceshipMonster>();
         Laser laser = Shoot(monster.transform.position, 20);
-        Play.Do("wait 0.4");
+        Play.Do("wait 0.1");
+        Vector3 at = monster.transform.position;
+        monster.transform.position += new Vector3(0, 100, 0);
+        Play.Do("wait 0.1");
+        monster.transform.position = at;
+        Play.Do("wait 0.2");
         Assert.InRange(monster.health, 80f, 89f);
         Assert.Contains("Our monster Hitted by Ann Deal", Play.Log.ToString());
         Assert.Contains("SpaceshipMonster Take", ship.logs.text);
@@ -60,7 +65,7 @@ public class ShotsAndEnemiesTests
         missile.SetMissileProperties(10, "Ann", monster.GetComponent<Fusion.NetworkObject>());
         Play.Do("wait 1.2");
         Assert.True(missile == null);
-        Assert.True(monster.health < 110f - 11f);
+        Assert.InRange(monster.health, 110f - 20f, 110f - 11f);
         Assert.Contains("SpaceshipMonster took", ship.logs.text);
         Assert.True(GameObject.Find("Explosion(Clone)") != null);
 
@@ -116,7 +121,7 @@ public class ShotsAndEnemiesTests
     {
         Play.Match(0, 1);
         Vector3 centre = new Vector3(-3000, 0, 0);
-        StoneMonster[] stones = new[] { 10f, 700f, 1500f, 2500f }.Select(d => Monster<StoneMonster>("StoneMonster", centre + new Vector3(0, d, 0), 1)).ToArray();
+        StoneMonster[] stones = new[] { 10f, 700f, 1900f, 2500f }.Select(d => Monster<StoneMonster>("StoneMonster", centre + new Vector3(0, d, 0), 1)).ToArray();
         foreach (StoneMonster stone in stones)
         {
             stone.health = 100000;
@@ -124,12 +129,13 @@ public class ShotsAndEnemiesTests
         }
         GameObject explosion = Play.Spawn("NuclearExplosion", centre).gameObject;
         Play.Do("wait 0.1");
-        Assert.InRange(stones[0].health, 100000f - 510f, 100000f - 500f);
-        Assert.InRange(stones[1].health, 100000f - 900f, 100000f - 200f);
-        Assert.InRange(stones[2].health, 100000f - 1550f, 100000f - 50f);
+        Assert.InRange(stones[0].health, 100000f - 2490f, 100000f - 500f);
+        Assert.InRange(stones[1].health, 100000f - 1500f, 100000f - 200f);
+        Assert.InRange(stones[2].health, 100000f - 150f, 100000f - 50f);
         Assert.Equal(100000f, stones[3].health);
         Play.Do("wait 4.7");
-        Assert.InRange(stones[0].health, 100000f - 5 * 510f, 100000f - 5 * 500f);
+        Assert.Equal(5, Lines("[Explosion] Found"));
+        Assert.InRange(stones[2].health, 100000f - 5 * 150f, 100000f - 5 * 50f);
         Assert.True(explosion != null);
         Play.Do("wait 0.3");
         Assert.True(explosion == null);
@@ -172,6 +178,8 @@ public class ShotsAndEnemiesTests
         stone = Monster<StoneMonster>("StoneMonster", new Vector3(-6000, 0, 0), 25);
         stone.TakeDamage(1000, "Ann");
         Assert.Equal(6, Play.Count<Coin>());
+        stone.TakeDamage(1000, "Ann");
+        Assert.Equal(6, Play.Count<Coin>());
         Play.Do("wait 0.9");
         Assert.True(stone != null);
         Play.Do("wait 0.2");
@@ -200,6 +208,7 @@ public class ShotsAndEnemiesTests
         monster.transform.position = ship.transform.position;
         Play.Do("wait 0.1");
         Assert.Equal(2, Regex.Matches(ship.logs.text, "Monster Detected Our Spaceship").Count);
+        Assert.True(monster.TakeDamage(1000, "Ann"));
         Assert.True(monster.TakeDamage(1000, "Ann"));
         Assert.Equal(1, Play.Count<Coin>());
     }
