@@ -1,6 +1,7 @@
 /*
- * Turns off every active UI EventSystem at start, then turns on only the one under the object
- * named after the parent ship's networked player name, so input goes to that player's UI.
+ * On the local player's ship, turns off every active UI EventSystem at start, then turns on only
+ * the one under the object named after the parent ship's networked player name, so input goes to
+ * that player's UI. Another player's ship leaves them as they are.
  */
 using Fusion;
 using UnityEngine;
@@ -12,6 +13,10 @@ public class EventSystemManager : NetworkBehaviour
     void Start()
     {
         Debug.Log("EventSystemManager Start method called.");
+        if (!HasInputAuthority)
+        {
+            return;
+        }
 
         // FindObjectsOfType returns only active objects, which is why the later search must
         // include inactive children.

@@ -12,7 +12,8 @@ public class LookAtCamera : MonoBehaviour
 
     void Update()
     {
-        // Use the cached main camera reference to keep the text facing the camera.
-        transform.LookAt(mainCamera);
+        // Use the cached main camera reference to keep the text facing the camera: its forward
+        // axis points away from the camera, so the readable side is the one the camera sees.
+        transform.rotation = Quaternion.LookRotation(transform.position - mainCamera.position);
     }
 }

@@ -668,7 +668,7 @@ public class SpaceshipController : NetworkBehaviour
 
             CoinText.text = Coins.ToString("F1");
 
-            if (energy == 0)
+            if (energy == 0 && !gameOver.activeSelf)
             {
                 gameOver.SetActive(true);
                 StartCoroutine(DayingSlowly(5, "Energy"));
@@ -813,7 +813,7 @@ public class SpaceshipController : NetworkBehaviour
                 }
             }
 
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (Input.GetKey(KeyCode.Escape))
             {
                 ESC.SetActive(true);
             }
@@ -912,7 +912,7 @@ public class SpaceshipController : NetworkBehaviour
             SceneManager.LoadScene(1);
         }
     }
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.InputAuthority, RpcTargets.InputAuthority)]
     private void RPC_FireMissile()
     {
         if (cooldown == 0)
@@ -1061,7 +1061,7 @@ public class SpaceshipController : NetworkBehaviour
             Debug.Log("Missile is reloading... Please wait.");
         }
     }
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.InputAuthority, RpcTargets.InputAuthority)]
     private void RPC_FireYamatoMissile()
     {
         if (cooldownSkill == 0)
@@ -1108,7 +1108,7 @@ public class SpaceshipController : NetworkBehaviour
 
 
     // Function to fire a laser beam
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.InputAuthority, RpcTargets.InputAuthority)]
     private void RPC_FireLaser()
     {
         // Check if enough time has passed since the last fire event
@@ -1165,7 +1165,7 @@ public class SpaceshipController : NetworkBehaviour
         }
     }
     // Function to fire a laser beam
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.InputAuthority, RpcTargets.InputAuthority)]
     private void RPC_FireSerBigLaser()
     {
         // Check if enough time has passed since the last fire event
@@ -1199,7 +1199,7 @@ public class SpaceshipController : NetworkBehaviour
         }
     }
 
-    [Rpc(RpcSources.StateAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     void RPC_Coin()
     {
         float spawnRadius = 5f;
@@ -1212,18 +1212,18 @@ public class SpaceshipController : NetworkBehaviour
     }
 
 
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     void RPC_MiniExolption()
     {
         Runner.Spawn(ExplPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
     }
 
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     void RPC_Exolption()
     {
         Runner.Spawn(ExploPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
     }
-    [Rpc(RpcSources.InputAuthority, RpcTargets.All)]
+    [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
     void RPC_SpawnExplosion(Vector3 spawnPosition)
     {
         Runner.Spawn(ExplPrefab, spawnPosition, Quaternion.identity, Object.InputAuthority);

@@ -49,7 +49,7 @@ public class SmallComponentsTests
         Play.Do("add LookAtCamera");
         Transform facing = Play.Live<LookAtCamera>().transform;
         Vector3 toCamera = Play.Live<SpaceshipController>().playerCamera.transform.position - facing.position;
-        Assert.True(Vector3.Distance(facing.forward, toCamera.normalized) < 0.001f);
+        Assert.True(Vector3.Distance(facing.forward, -toCamera.normalized) < 0.001f);
     }
 
     [Fact]

@@ -92,6 +92,6 @@ public class SocialTests
 
         Other("Bob");
         Engine.Step();
-        Assert.False(ship.gameObject.activeSelf);
+        Assert.True(ship.gameObject.activeSelf);
     }
 }
