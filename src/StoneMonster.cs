@@ -3,7 +3,7 @@
  * object, closes in while that object is within detectionRange, and shoots once it is within
  * attackRange and attackCooldown has passed. It starts at full health, turns only about the
  * vertical axis, grows its lasers with level and drops coins in pairs, with more pairs at higher
- * levels. Shots and coin drops are RPCs from the state authority to itself alone. TakeDamage despawns
+ * levels. Shots and coin drops are RPCs that the state authority runs alone. TakeDamage despawns
  * the object one second after health reaches zero.
  */
 using Fusion;
