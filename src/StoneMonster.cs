@@ -293,7 +293,9 @@ public class StoneMonster : NetworkBehaviour
     public bool TakeDamage(float damageAmount, string shooterName)
     {
         if (health <= 0)
+        {
             return true;
+        }
         health -= damageAmount;
         UpdateHealthBar();
 
