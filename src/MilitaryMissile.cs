@@ -220,7 +220,7 @@ public class MilitaryMissile : NetworkBehaviour
             StartCoroutine(DespawnAfterTimeout(0.1f));
             if (Runner.IsServer)
             {
-                RPC_MiniExolption();
+                RPC_MiniExplosion();
             }
             return;
         }
@@ -229,7 +229,7 @@ public class MilitaryMissile : NetworkBehaviour
 
 
     [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
-    private void RPC_MiniExolption()
+    private void RPC_MiniExplosion()
     {
         NetworkTransform networkTransformComponent = GetComponent<NetworkTransform>();
 

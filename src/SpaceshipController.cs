@@ -340,7 +340,7 @@ public class SpaceshipController : NetworkBehaviour
         if (Runner.IsServer)
         {
             StartCoroutine(SpawnParticlesRandomly());
-            RPC_MiniExolption();
+            RPC_MiniExplosion();
         }
         // Reduce health and clamp to avoid going below zero
         health -= damageAmount;
@@ -360,12 +360,12 @@ public class SpaceshipController : NetworkBehaviour
             }
             Explotion.Play();
                 logs.text += $" \r\n {NetworkPlayerName} has been destroyed by {shooterName}";
-                StartCoroutine(DayingSlowly(5, "Explode"));
+                StartCoroutine(DyingSlowly(5, "Explode"));
                 return true; // Indicates ship destruction
             }
             return false; // Ship is still alive
     }
-    IEnumerator DayingSlowly(float delay, string way)
+    IEnumerator DyingSlowly(float delay, string way)
     {
         if (way == "Explode")
         {
@@ -373,14 +373,14 @@ public class SpaceshipController : NetworkBehaviour
             gameOver.SetActive(true);
             if (Runner.IsServer)
             {
-                RPC_Exolption();
+                RPC_Explosion();
             }
             yield return new WaitForSeconds(1.0f);
             yield return new WaitForSeconds(1.0f);
             yield return new WaitForSeconds(1.0f);
             if (Runner.IsServer)
             {
-                RPC_Exolption();
+                RPC_Explosion();
             }
             yield return new WaitForSeconds(1.0f);
             Explotion.Stop();
@@ -671,7 +671,7 @@ public class SpaceshipController : NetworkBehaviour
             if (energy == 0 && !gameOver.activeSelf)
             {
                 gameOver.SetActive(true);
-                StartCoroutine(DayingSlowly(5, "Energy"));
+                StartCoroutine(DyingSlowly(5, "Energy"));
             }
 
             energy -= 0.1f * Time.deltaTime;
@@ -1213,13 +1213,13 @@ public class SpaceshipController : NetworkBehaviour
 
 
     [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
-    void RPC_MiniExolption()
+    void RPC_MiniExplosion()
     {
         Runner.Spawn(ExplPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
     }
 
     [Rpc(RpcSources.StateAuthority, RpcTargets.StateAuthority)]
-    void RPC_Exolption()
+    void RPC_Explosion()
     {
         Runner.Spawn(ExploPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
     }
