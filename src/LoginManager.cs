@@ -12,7 +12,7 @@ using UnityEngine.Audio;
 public class LoginManager : MonoBehaviour
 {
     private string authenticateUrl = "https://game-server.example/pw/checkpass.php";
-    private string CreateNewUser = "https://game-server.example/pw/CreateNewUser.php";
+    private string CreateNewUserURL = "https://game-server.example/pw/CreateNewUser.php";
     private int CheckIfFail;
     private string CheckVersionURL = "https://game-server.example/pw/checkver.php";
     private string MSGURL = "https://game-server.example/tts/tts.php";
@@ -514,7 +514,7 @@ public class LoginManager : MonoBehaviour
         form.AddField("playernamePost", playername);
         form.AddField("dateofbirthPost", dateofbirth);
 
-        using (UnityWebRequest www = UnityWebRequest.Post(CreateNewUser, form))
+        using (UnityWebRequest www = UnityWebRequest.Post(CreateNewUserURL, form))
         {
             yield return www.SendWebRequest();
 

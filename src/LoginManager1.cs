@@ -206,7 +206,7 @@ public class LoginManager1 : MonoBehaviour
 
     //Buy And Select Stuff
     private string MSGURL = "https://gamehost.example/tts/tts.php";
-    string CheckVersionURL = "https://gamehost.example/progress/SaveData.php";
+    string SaveDataURL = "https://gamehost.example/progress/SaveData.php";
     string AllShipBuyCheckerD = "0-1-1*0-20-0*0-40-0*0-60-0*0-80-0*0-100-0*1-1-0*1-20-0*1-40-0*1-60-0*1-80-0*1-100-0*2-1-0*2-20-0*2-40-0*2-60-0*2-80-0*2-100-0*";
     public void BuyNowPressed()
     {
@@ -1124,7 +1124,7 @@ public class LoginManager1 : MonoBehaviour
         form.AddField("RELODINGLVL", RELODINGLVL.ToString());
         form.AddField("AllShipBuyChecker", AllShipBuyChecker99);
 
-        using (UnityWebRequest www = UnityWebRequest.Post(CheckVersionURL, form))
+        using (UnityWebRequest www = UnityWebRequest.Post(SaveDataURL, form))
         {
 
             yield return www.SendWebRequest();

@@ -12,7 +12,7 @@ public class SpaceshipController : NetworkBehaviour
     public bool canFire = true;  // Flag to check if the player can fire
     public float reloadTime = 10.0f;  // Time between each missile fire
     public float reloadTimeS = 100.0f;  // Time between each missile fire
-    private string CheckVersionURL = "https://game-save.example/SaveData.php";
+    private string SaveDataURL = "https://game-save.example/SaveData.php";
 
     private Rigidbody rb;  // Reference to the Rigidbody component
     [SerializeField] public GameObject SerBigLaser;
@@ -435,7 +435,7 @@ public class SpaceshipController : NetworkBehaviour
         form.AddField("AllShipBuyChecker", allShipsBuyChecker.ToString());
 
 
-        using (UnityWebRequest www = UnityWebRequest.Post(CheckVersionURL, form))
+        using (UnityWebRequest www = UnityWebRequest.Post(SaveDataURL, form))
         {
             yield return www.SendWebRequest();
 
