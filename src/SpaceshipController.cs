@@ -410,7 +410,7 @@ public class SpaceshipController : NetworkBehaviour
         string playername = PlayerPrefs.GetString("PlayerName");
         float Choosechar = PlayerPrefs.GetFloat("choosechar");
         float SLVL = PlayerPrefs.GetFloat("SLVL");
-        float MONEYy = PlayerPrefs.GetFloat("Money");
+        float Money = PlayerPrefs.GetFloat("Money");
         float LASERLVL = PlayerPrefs.GetFloat("LASERLVL");
         float MAXHPLVL = PlayerPrefs.GetFloat("MAXHPLVL");
         float SPEEDLVL = PlayerPrefs.GetFloat("SPEEDLVL");
@@ -423,7 +423,7 @@ public class SpaceshipController : NetworkBehaviour
         WWWForm form = new WWWForm();
         form.AddField("choosechar", Choosechar.ToString());
         form.AddField("SLVL", SLVL.ToString());
-        form.AddField("money", MONEYy.ToString());
+        form.AddField("money", Money.ToString());
         form.AddField("LASERLVL", LASERLVL.ToString());
         form.AddField("MAXHPLVL", MAXHPLVL.ToString());
         form.AddField("SPEEDLVL", SPEEDLVL.ToString());
@@ -602,27 +602,27 @@ public class SpaceshipController : NetworkBehaviour
             healthBarFill.fillAmount = healthPercentage; // Update fill amount
 
             float CHOOSECHAR = PlayerPrefs.GetFloat("choosechar");
-            float SLVLher2 = PlayerPrefs.GetFloat("SLVL");
+            float SLVL = PlayerPrefs.GetFloat("SLVL");
 
             float Shaking = 0.1f;
 
-            if (SLVLher2 == 20)
+            if (SLVL == 20)
             {
                 Shaking = 0.2f;
             }
-            else if (SLVLher2 == 40)
+            else if (SLVL == 40)
             {
                 Shaking = 0.4f;
             }
-            else if (SLVLher2 == 60)
+            else if (SLVL == 60)
             {
                 Shaking = 0.6f;
             }
-            else if (SLVLher2 == 80)
+            else if (SLVL == 80)
             {
                 Shaking = 0.8f;
             }
-            else if (SLVLher2 == 100)
+            else if (SLVL == 100)
             {
                 Shaking = 0.99f;
             }
@@ -759,7 +759,6 @@ public class SpaceshipController : NetworkBehaviour
             {
                 RelodingTimeCool.text = $"<color=red>Reloading : {timeRemaining:F1} s</color>";
             }
-            float SLVL = PlayerPrefs.GetFloat("SLVL");
             if (CHOOSECHAR == 0 || CHOOSECHAR == 2)
             {
                 if (SLVL == 100)
@@ -922,24 +921,24 @@ public class SpaceshipController : NetworkBehaviour
             if (nearestObject != null)
             {
                 int missileCount = 1;
-                float lVL = PlayerPrefs.GetFloat("SLVL");
-                if (lVL == 20)
+                float SLVL = PlayerPrefs.GetFloat("SLVL");
+                if (SLVL == 20)
                 {
                     missileCount = 2;
                 }
-                else if (lVL == 40)
+                else if (SLVL == 40)
                 {
                     missileCount = 4;
                 }
-                else if (lVL == 60)
+                else if (SLVL == 60)
                 {
                     missileCount = 6;
                 }
-                else if (lVL == 80)
+                else if (SLVL == 80)
                 {
                     missileCount = 8;
                 }
-                else if (lVL == 100)
+                else if (SLVL == 100)
                 {
                     missileCount = 20;
                 }
@@ -1117,30 +1116,30 @@ public class SpaceshipController : NetworkBehaviour
             Fire.Play();
             energy -= 1;
             float CHOOSECHAR = PlayerPrefs.GetFloat("choosechar");
-            float SLVLher = PlayerPrefs.GetFloat("SLVL");
-            GameObject lazerPrefab = laserPrefab1;
-            if (SLVLher == 20)
+            float SLVL = PlayerPrefs.GetFloat("SLVL");
+            GameObject laserPrefab = laserPrefab1;
+            if (SLVL == 20)
             {
-                lazerPrefab = laserPrefab20;
+                laserPrefab = laserPrefab20;
             }
-            else if (SLVLher == 40)
+            else if (SLVL == 40)
             {
-                lazerPrefab = laserPrefab40;
+                laserPrefab = laserPrefab40;
             }
-            else if (SLVLher == 60)
+            else if (SLVL == 60)
             {
-                lazerPrefab = laserPrefab60;
+                laserPrefab = laserPrefab60;
             }
-            else if (SLVLher == 80)
+            else if (SLVL == 80)
             {
-                lazerPrefab = laserPrefab80;
+                laserPrefab = laserPrefab80;
             }
-            else if (SLVLher == 100)
+            else if (SLVL == 100)
             {
-                lazerPrefab = laserPrefab100;
+                laserPrefab = laserPrefab100;
             }
             // Spawn the laser beam at the spawn point
-            NetworkObject laser = Runner.Spawn(lazerPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
+            NetworkObject laser = Runner.Spawn(laserPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
 
             if (laser != null)
             {
@@ -1299,11 +1298,11 @@ public class SpaceshipController : NetworkBehaviour
 
     private void ApplyMovement(Vector3 direction, float currentForceMagnitude)
     {
-        float SLVLer = PlayerPrefs.GetFloat("SLVL", 1f); // Default to 1 if not found
+        float SLVL = PlayerPrefs.GetFloat("SLVL", 1f); // Default to 1 if not found
         float CHOOSECHAR = PlayerPrefs.GetFloat("choosechar");
         if (CHOOSECHAR == 1)
         {
-            currentForceMagnitude = currentForceMagnitude * SLVLer / 10f;
+            currentForceMagnitude = currentForceMagnitude * SLVL / 10f;
         }
         if (rb != null && direction != Vector3.zero)
         {
