@@ -210,10 +210,10 @@ public class LoginManager1 : MonoBehaviour
     string AllShipBuyCheckerD = "0-1-1*0-20-0*0-40-0*0-60-0*0-80-0*0-100-0*1-1-0*1-20-0*1-40-0*1-60-0*1-80-0*1-100-0*2-1-0*2-20-0*2-40-0*2-60-0*2-80-0*2-100-0*";
     public void BuyNowPressed()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
-        if (money_calc1 >= (TheSelectedLVL * 100))
+        float money = PlayerPrefs.GetFloat("Money");
+        if (money >= (TheSelectedLVL * 100))
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - (TheSelectedLVL * 100));
+            PlayerPrefs.SetFloat("Money", money - (TheSelectedLVL * 100));
             string savedShipData = PlayerPrefs.GetString("AllShipBuyChecker");
             if (!string.IsNullOrEmpty(savedShipData))
             {
@@ -221,47 +221,47 @@ public class LoginManager1 : MonoBehaviour
             }
 
             string[] ships = AllShipBuyCheckerD.Split('*');
-            int TheArray = 0;
+            int shipIndex = 0;
 
             if (TheSelectedType == 0 && TheSelectedLVL == 1)
-            { TheArray = 0; }
+            { shipIndex = 0; }
             else if (TheSelectedType == 0 && TheSelectedLVL == 20)
-            { TheArray = 1; }
+            { shipIndex = 1; }
             else if (TheSelectedType == 0 && TheSelectedLVL == 40)
-            { TheArray = 2; }
+            { shipIndex = 2; }
             else if (TheSelectedType == 0 && TheSelectedLVL == 60)
-            { TheArray = 3; }
+            { shipIndex = 3; }
             else if (TheSelectedType == 0 && TheSelectedLVL == 80)
-            { TheArray = 4; }
+            { shipIndex = 4; }
             else if (TheSelectedType == 0 && TheSelectedLVL == 100)
-            { TheArray = 5; }
+            { shipIndex = 5; }
             else if (TheSelectedType == 1 && TheSelectedLVL == 1)
-            { TheArray = 6; }
+            { shipIndex = 6; }
             else if (TheSelectedType == 1 && TheSelectedLVL == 20)
-            { TheArray = 7; }
+            { shipIndex = 7; }
             else if (TheSelectedType == 1 && TheSelectedLVL == 40)
-            { TheArray = 8; }
+            { shipIndex = 8; }
             else if (TheSelectedType == 1 && TheSelectedLVL == 60)
-            { TheArray = 9; }
+            { shipIndex = 9; }
             else if (TheSelectedType == 1 && TheSelectedLVL == 80)
-            { TheArray = 10; }
+            { shipIndex = 10; }
             else if (TheSelectedType == 1 && TheSelectedLVL == 100)
-            { TheArray = 11; }
+            { shipIndex = 11; }
             else if (TheSelectedType == 2 && TheSelectedLVL == 1)
-            { TheArray = 12; }
+            { shipIndex = 12; }
             else if (TheSelectedType == 2 && TheSelectedLVL == 20)
-            { TheArray = 13; }
+            { shipIndex = 13; }
             else if (TheSelectedType == 2 && TheSelectedLVL == 40)
-            { TheArray = 14; }
+            { shipIndex = 14; }
             else if (TheSelectedType == 2 && TheSelectedLVL == 60)
-            { TheArray = 15; }
+            { shipIndex = 15; }
             else if (TheSelectedType == 2 && TheSelectedLVL == 80)
-            { TheArray = 16; }
+            { shipIndex = 16; }
             else if (TheSelectedType == 2 && TheSelectedLVL == 100)
-            { TheArray = 17; }
-            string[] info = ships[TheArray].Split('-');
+            { shipIndex = 17; }
+            string[] info = ships[shipIndex].Split('-');
             info[2] = "1"; // Mark as bought
-            ships[TheArray] = string.Join("-", info);
+            ships[shipIndex] = string.Join("-", info);
             AllShipBuyCheckerD = string.Join("*", ships);
 
 
@@ -780,7 +780,7 @@ public class LoginManager1 : MonoBehaviour
         ESC.SetActive(false);
         string PlayerName = PlayerPrefs.GetString("PlayerName");
         StartCoroutine(SaveCurrentText("Welcome " + PlayerName));
-        UpdateMessage1("Welcome " + PlayerName);
+        UpdateMessage("Welcome " + PlayerName);
         if (PlayerPrefs.GetFloat("SLVL") == 0)
         {
             PlayerPrefs.SetFloat("SLVL", 1);
@@ -941,9 +941,9 @@ public class LoginManager1 : MonoBehaviour
         {
             ESC.SetActive(true);
         }
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
-        moneyText.text = money_calc1.ToString("F1");
-        moneyText2.text = money_calc1.ToString("F1");
+        float money = PlayerPrefs.GetFloat("Money");
+        moneyText.text = money.ToString("F1");
+        moneyText2.text = money.ToString("F1");
 
 
         //Skilss Upgrade Stuff
@@ -994,12 +994,12 @@ public class LoginManager1 : MonoBehaviour
     //Skilss Upgrade Stuff
     public void AddDAMAGELVL()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
+        float money = PlayerPrefs.GetFloat("Money");
         float DAMAGELVL = PlayerPrefs.GetFloat("DAMAGELVL");
         float DAMAGELVL_money = 20 + DAMAGELVL * 10;
-        if (money_calc1 >= DAMAGELVL_money)
+        if (money >= DAMAGELVL_money)
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - DAMAGELVL_money);
+            PlayerPrefs.SetFloat("Money", money - DAMAGELVL_money);
             PlayerPrefs.SetFloat("DAMAGELVL", DAMAGELVL + 1);
             StartCoroutine(SaveData());
         }
@@ -1007,12 +1007,12 @@ public class LoginManager1 : MonoBehaviour
 
     public void AddLASERLVL()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
+        float money = PlayerPrefs.GetFloat("Money");
         float LASERLVL = PlayerPrefs.GetFloat("LASERLVL");
         float LASERLVL_money = 20 + LASERLVL * 10;
-        if (money_calc1 >= LASERLVL_money)
+        if (money >= LASERLVL_money)
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - LASERLVL_money);
+            PlayerPrefs.SetFloat("Money", money - LASERLVL_money);
             PlayerPrefs.SetFloat("LASERLVL", LASERLVL + 1);
             StartCoroutine(SaveData());
         }
@@ -1020,12 +1020,12 @@ public class LoginManager1 : MonoBehaviour
 
     public void AddMAXHPLVL()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
+        float money = PlayerPrefs.GetFloat("Money");
         float MAXHPLVL = PlayerPrefs.GetFloat("MAXHPLVL");
         float MAXHPLVL_money = 20 + MAXHPLVL * 10;
-        if (money_calc1 >= MAXHPLVL_money)
+        if (money >= MAXHPLVL_money)
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - MAXHPLVL_money);
+            PlayerPrefs.SetFloat("Money", money - MAXHPLVL_money);
             PlayerPrefs.SetFloat("MAXHPLVL", MAXHPLVL + 1);
             StartCoroutine(SaveData());
         }
@@ -1033,12 +1033,12 @@ public class LoginManager1 : MonoBehaviour
 
     public void LASERSPEEDLVL()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
+        float money = PlayerPrefs.GetFloat("Money");
         float LASERSPEEDLVL = PlayerPrefs.GetFloat("LASERSPEEDLVL");
         float LASERSPEEDLVL_money = 20 + LASERSPEEDLVL * 10;
-        if (money_calc1 >= LASERSPEEDLVL_money)
+        if (money >= LASERSPEEDLVL_money)
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - LASERSPEEDLVL_money);
+            PlayerPrefs.SetFloat("Money", money - LASERSPEEDLVL_money);
             PlayerPrefs.SetFloat("LASERSPEEDLVL", LASERSPEEDLVL + 1);
             StartCoroutine(SaveData());
         }
@@ -1046,12 +1046,12 @@ public class LoginManager1 : MonoBehaviour
 
     public void SPEEDLVL()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
+        float money = PlayerPrefs.GetFloat("Money");
         float SPEEDLVL = PlayerPrefs.GetFloat("SPEEDLVL");
         float SPEEDLVL_money = 20 + SPEEDLVL * 10;
-        if (money_calc1 >= SPEEDLVL_money)
+        if (money >= SPEEDLVL_money)
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - SPEEDLVL_money);
+            PlayerPrefs.SetFloat("Money", money - SPEEDLVL_money);
             PlayerPrefs.SetFloat("SPEEDLVL", SPEEDLVL + 1);
             StartCoroutine(SaveData());
         }
@@ -1059,12 +1059,12 @@ public class LoginManager1 : MonoBehaviour
 
     public void ENERGYLVL()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
+        float money = PlayerPrefs.GetFloat("Money");
         float ENERGYLVL = PlayerPrefs.GetFloat("ENERGYLVL");
         float ENERGYLVL_money = 20 + ENERGYLVL * 10;
-        if (money_calc1 >= ENERGYLVL_money)
+        if (money >= ENERGYLVL_money)
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - ENERGYLVL_money);
+            PlayerPrefs.SetFloat("Money", money - ENERGYLVL_money);
             PlayerPrefs.SetFloat("ENERGYLVL", ENERGYLVL + 1);
             StartCoroutine(SaveData());
         }
@@ -1072,12 +1072,12 @@ public class LoginManager1 : MonoBehaviour
 
     public void RELODINGLVL()
     {
-        float money_calc1 = PlayerPrefs.GetFloat("Money");
+        float money = PlayerPrefs.GetFloat("Money");
         float RELODINGLVL = PlayerPrefs.GetFloat("RELODINGLVL");
         float RELODINGLVL_money = 20 + RELODINGLVL * 10;
-        if (money_calc1 >= RELODINGLVL_money)
+        if (money >= RELODINGLVL_money)
         {
-            PlayerPrefs.SetFloat("Money", money_calc1 - RELODINGLVL_money);
+            PlayerPrefs.SetFloat("Money", money - RELODINGLVL_money);
             PlayerPrefs.SetFloat("RELODINGLVL", RELODINGLVL + 1);
             StartCoroutine(SaveData());
         }
@@ -1104,10 +1104,10 @@ public class LoginManager1 : MonoBehaviour
         float DAMAGELVL = PlayerPrefs.GetFloat("DAMAGELVL");
         float ENERGYLVL = PlayerPrefs.GetFloat("ENERGYLVL");
         float RELODINGLVL = PlayerPrefs.GetFloat("RELODINGLVL");
-        string AllShipBuyChecker99 = PlayerPrefs.GetString("AllShipBuyChecker");
+        string allShipBuyChecker = PlayerPrefs.GetString("AllShipBuyChecker");
 
         Debug.Log(name + Money.ToString() + LASERLVL.ToString() + MAXHPLVL.ToString() + SPEEDLVL.ToString() + LASERSPEEDLVL.ToString() + DAMAGELVL.ToString() +
-             ENERGYLVL.ToString() + RELODINGLVL.ToString() + AllShipBuyChecker99 + "Saved to phpmyadmin");
+             ENERGYLVL.ToString() + RELODINGLVL.ToString() + allShipBuyChecker + "Saved to phpmyadmin");
 
         WWWForm form = new WWWForm();
 
@@ -1122,7 +1122,7 @@ public class LoginManager1 : MonoBehaviour
         form.AddField("ENERGYLVL", ENERGYLVL.ToString());
         form.AddField("PNPost", name);
         form.AddField("RELODINGLVL", RELODINGLVL.ToString());
-        form.AddField("AllShipBuyChecker", AllShipBuyChecker99);
+        form.AddField("AllShipBuyChecker", allShipBuyChecker);
 
         using (UnityWebRequest www = UnityWebRequest.Post(SaveDataURL, form))
         {
@@ -1140,7 +1140,7 @@ public class LoginManager1 : MonoBehaviour
         }
     }
 
-    void UpdateMessage1(string message)
+    void UpdateMessage(string message)
     {
         if (messageText != null)
         {
@@ -1164,7 +1164,7 @@ public class LoginManager1 : MonoBehaviour
             }
             else
             {
-                UpdateMessage1("Error: " + www.error);
+                UpdateMessage("Error: " + www.error);
 
             }
         }
