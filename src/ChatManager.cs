@@ -30,11 +30,11 @@ public class ChatManager : NetworkBehaviour
         FireMessage();
     }
 
-    public void MessageReach(string msgg)
+    public void MessageReach(string message)
     {
        
 
-        chatHistoryText.text = chatHistoryText.text + " " + msgg;
+        chatHistoryText.text = chatHistoryText.text + " " + message;
     }
 
     public void FireMessage()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 public class SendMsgToAllPlayer: NetworkBehaviour
 {
-    [Networked] public NetworkString<_64> shooterName { get; set; }
+    [Networked] public NetworkString<_64> message { get; set; }
     private ChatManager chatManager;
     private float elapsedTime = 0f;
     private float messageInterval = 1.0f; // メッセージ送信の間隔
@@ -36,8 +36,8 @@ public class SendMsgToAllPlayer: NetworkBehaviour
 
     public void SetMSG(string msg)
     {
-        shooterName = msg;
-        Debug.Log($"[SendMsgToAllPlayer] Message set: {shooterName}");
+        message = msg;
+        Debug.Log($"[SendMsgToAllPlayer] Message set: {message}");
     }
 
     void SendMessageToPlayers()
@@ -51,20 +51,20 @@ public class SendMsgToAllPlayer: NetworkBehaviour
         {
             if (obj.CompareTag("Player"))
             {
-                Debug.Log($"[SendMsgToAllPlayer] Adding message to: {obj.name} Message: {shooterName}");
+                Debug.Log($"[SendMsgToAllPlayer] Adding message to: {obj.name} Message: {message}");
 
                 if (!sentPlayers.Contains(obj.name))
                 {
                     var spaceshipController = obj.GetComponent<SpaceshipController>();
                     if (spaceshipController != null)
                     {
-                        spaceshipController.AddLog("\r\n <color=green>" + shooterName.ToString() + " </color>");
+                        spaceshipController.AddLog("\r\n <color=green>" + message.ToString() + " </color>");
                         Debug.Log("[SendMsgToAllPlayer] Message sent to " + obj.name);
                         sentPlayers.Add(obj.name);
                     }
                 }
             }
         }
-        chatManager.MessageReach(shooterName.ToString());
+        chatManager.MessageReach(message.ToString());
     }
 }

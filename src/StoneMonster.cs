@@ -305,8 +305,8 @@ public class StoneMonster : NetworkBehaviour
         {
             // One loop per ten whole levels, at least one, with two coins each: LVL 5 gives 2
             // coins, LVL 25 gives 4.
-            int num = Mathf.Max(1, (int)(LVL / 10));
-            for (int i = 0; i < num; i++)
+            int coinPairs = Mathf.Max(1, (int)(LVL / 10));
+            for (int i = 0; i < coinPairs; i++)
             {
                 RPC_Coin();
                 RPC_Coin();

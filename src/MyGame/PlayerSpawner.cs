@@ -64,11 +64,11 @@ namespace MyGame
                 // GetFloat returns 0 for an unset key, so a missing choosechar selects the
                 // Serenity set, while a missing SLVL gives 0, matches no level and ends in the
                 // PlayerPrefab branch.
-                float cenVal = PlayerPrefs.GetFloat("choosechar");
+                float choiceVal = PlayerPrefs.GetFloat("choosechar");
                 float levelVal = PlayerPrefs.GetFloat("SLVL");
                 // Matching uses exact float equality, so a stored level of 20.5 matches nothing
                 // and also reaches the fallback.
-                if(cenVal ==0 && levelVal == 1)
+                if(choiceVal ==0 && levelVal == 1)
                 {
                     //Serenity_______________________________________________________
                     NetworkObject spawnedPlayer = Runner.Spawn(Serenity1, spawnPosition, spawnRotation, player);
@@ -91,74 +91,74 @@ namespace MyGame
 
                     //Serenity_______________________________________________________
                 }
-                else if (cenVal ==0 && levelVal == 20)
+                else if (choiceVal ==0 && levelVal == 20)
                 {
                     Runner.Spawn(Serenity20, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal ==0 && levelVal == 40)
+                else if (choiceVal ==0 && levelVal == 40)
                 {
                     Runner.Spawn(Serenity40, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal ==0 && levelVal == 60)
+                else if (choiceVal ==0 && levelVal == 60)
                 {
                     Runner.Spawn(Serenity60, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal ==0 && levelVal == 80)
+                else if (choiceVal ==0 && levelVal == 80)
                 {
                     Runner.Spawn(Serenity80, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal ==0 && levelVal == 100)
+                else if (choiceVal ==0 && levelVal == 100)
                 {
                     Runner.Spawn(Serenity100, spawnPosition, spawnRotation, player);
                 }
 
 
-                else if (cenVal == 1 && levelVal == 1)
+                else if (choiceVal == 1 && levelVal == 1)
                 {
                     Runner.Spawn(Xwing1, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 1 && levelVal == 20)
+                else if (choiceVal == 1 && levelVal == 20)
                 {
                     Runner.Spawn(Xwing20, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 1 && levelVal == 40)
+                else if (choiceVal == 1 && levelVal == 40)
                 {
                     Runner.Spawn(Xwing40, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 1 && levelVal == 60)
+                else if (choiceVal == 1 && levelVal == 60)
                 {
                     Runner.Spawn(Xwing60, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 1 && levelVal == 80)
+                else if (choiceVal == 1 && levelVal == 80)
                 {
                     Runner.Spawn(Xwing80, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 1 && levelVal == 100)
+                else if (choiceVal == 1 && levelVal == 100)
                 {
                     Runner.Spawn(Xwing100, spawnPosition, spawnRotation, player);
                 }
 
-                else if (cenVal == 2 && levelVal == 1)
+                else if (choiceVal == 2 && levelVal == 1)
                 {
                     Runner.Spawn(Yamato1, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 2 && levelVal == 20)
+                else if (choiceVal == 2 && levelVal == 20)
                 {
                     Runner.Spawn(Yamato20, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 2 && levelVal == 40)
+                else if (choiceVal == 2 && levelVal == 40)
                 {
                     Runner.Spawn(Yamato40, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 2 && levelVal == 60)
+                else if (choiceVal == 2 && levelVal == 60)
                 {
                     Runner.Spawn(Yamato60, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 2 && levelVal == 80)
+                else if (choiceVal == 2 && levelVal == 80)
                 {
                     Runner.Spawn(Yamato80, spawnPosition, spawnRotation, player);
                 }
-                else if (cenVal == 2 && levelVal == 100)
+                else if (choiceVal == 2 && levelVal == 100)
                 {
                     Runner.Spawn(Yamato100, spawnPosition, spawnRotation, player);
                 }
