@@ -107,14 +107,14 @@ public class Laser : NetworkBehaviour
         // The three target checks are separate ifs, not else-ifs, so an object with more than one
         // of these components is damaged once per component. An object with none is ignored and
         // the laser is not despawned.
-        StoneMonster Stonemonster = other.GetComponent<StoneMonster>();
-        if (Stonemonster != null)
+        StoneMonster stoneMonster = other.GetComponent<StoneMonster>();
+        if (stoneMonster != null)
         {
 
             float randomValue = Random.Range(1f, 10f);  // Generate a random value between 1 and 10
             float result = damage + randomValue;
 
-            Stonemonster.TakeDamage(result, shooterName.ToString());
+            stoneMonster.TakeDamage(result, shooterName.ToString());
             GameObject shooter = GameObject.Find(shooterName.ToString());
             if (shooter != null)
             {
@@ -123,17 +123,17 @@ public class Laser : NetworkBehaviour
                 {
 
                     // Same kill test as for ships, using the monster's health after TakeDamage.
-                    if (Stonemonster.health <= 0)
+                    if (stoneMonster.health <= 0)
                     {
-                        Stonemonster.AddLog($" \r\n  Our monster Destroyed by {shooterName}");
+                        stoneMonster.AddLog($" \r\n  Our monster Destroyed by {shooterName}");
 
-                        spaceship.AddLog($" \r\n "+Stonemonster.monsterName+" monster Destroy ");
+                        spaceship.AddLog($" \r\n "+stoneMonster.monsterName+" monster Destroy ");
                     }
                     else
                     {
-                        Stonemonster.AddLog($" \r\n  Our monster Hitted by {shooterName} Deal {result :F1}");
+                        stoneMonster.AddLog($" \r\n  Our monster Hitted by {shooterName} Deal {result :F1}");
 
-                        spaceship.AddLog($" \r\n {Stonemonster.monsterName} Take {result :F1} ");
+                        spaceship.AddLog($" \r\n {stoneMonster.monsterName} Take {result :F1} ");
                     }
 
                 }
@@ -152,14 +152,14 @@ public class Laser : NetworkBehaviour
         }
 
 
-        SpaceshipMonster SpaceshipMonsterRef = other.GetComponent<SpaceshipMonster>();
-        if (SpaceshipMonsterRef != null)
+        SpaceshipMonster spaceshipMonster = other.GetComponent<SpaceshipMonster>();
+        if (spaceshipMonster != null)
         {
 
             float randomValue = Random.Range(1f, 10f);  // Generate a random value between 1 and 10
             float result = damage + randomValue;
 
-            SpaceshipMonsterRef.TakeDamage(result, shooterName.ToString());
+            spaceshipMonster.TakeDamage(result, shooterName.ToString());
             GameObject shooter = GameObject.Find(shooterName.ToString());
             if (shooter != null)
             {
@@ -167,17 +167,17 @@ public class Laser : NetworkBehaviour
                 if (spaceship != null)
                 {
 
-                    if (SpaceshipMonsterRef.health <= 0)
+                    if (spaceshipMonster.health <= 0)
                     {
-                        SpaceshipMonsterRef.AddLog($" \r\n  Our monster Destroyed by {shooterName}");
+                        spaceshipMonster.AddLog($" \r\n  Our monster Destroyed by {shooterName}");
 
-                        spaceship.AddLog($" \r\n " + SpaceshipMonsterRef.monsterName + " monster Destroy ");
+                        spaceship.AddLog($" \r\n " + spaceshipMonster.monsterName + " monster Destroy ");
                     }
                     else
                     {
-                        SpaceshipMonsterRef.AddLog($" \r\n  Our monster Hitted by {shooterName} Deal {result :F1}");
+                        spaceshipMonster.AddLog($" \r\n  Our monster Hitted by {shooterName} Deal {result :F1}");
 
-                        spaceship.AddLog($" \r\n {SpaceshipMonsterRef.monsterName} Take {result :F1} ");
+                        spaceship.AddLog($" \r\n {spaceshipMonster.monsterName} Take {result :F1} ");
                     }
 
                 }

@@ -53,13 +53,13 @@ public class MilitaryMissile : NetworkBehaviour
     private void HandleCollision(GameObject other)
     {
 
-        NetworkObject monsterObject = other.GetComponent<NetworkObject>();
-        if (monsterObject == null || hasHit)
+        NetworkObject networkObject = other.GetComponent<NetworkObject>();
+        if (networkObject == null || hasHit)
         {
             return;
         }
 
-        if (monsterObject.name == shooterName.ToString())
+        if (networkObject.name == shooterName.ToString())
         {
             return;
         }
@@ -73,19 +73,19 @@ public class MilitaryMissile : NetworkBehaviour
         }
 
         // Check if it's StoneMonster
-        StoneMonster StoneMonster = other.GetComponent<StoneMonster>();
-        if (StoneMonster != null)
+        StoneMonster stoneMonster = other.GetComponent<StoneMonster>();
+        if (stoneMonster != null)
         {
             hasHit = true;
-            ApplyDamageToMonster(StoneMonster);
+            ApplyDamageToMonster(stoneMonster);
         }
 
         // Check if it's SpaceshipMonster
-        SpaceshipMonster SpaceshipMonster = other.GetComponent<SpaceshipMonster>();
-        if (SpaceshipMonster != null)
+        SpaceshipMonster spaceshipMonster = other.GetComponent<SpaceshipMonster>();
+        if (spaceshipMonster != null)
         {
             hasHit = true;
-            ApplyDamageToMonster1(SpaceshipMonster);
+            ApplyDamageToMonster(spaceshipMonster);
         }
     }
 
@@ -137,7 +137,7 @@ public class MilitaryMissile : NetworkBehaviour
         LogDamageToMonster(monster, totalDamage);
     }
 
-    private void ApplyDamageToMonster1(SpaceshipMonster monster)
+    private void ApplyDamageToMonster(SpaceshipMonster monster)
     {
         // Random bonus damage 1-10
         float randomBonusDamage = Random.Range(1f, 10f);
@@ -145,7 +145,7 @@ public class MilitaryMissile : NetworkBehaviour
 
         monster.TakeDamage(totalDamage, shooterName.ToString());
 
-        LogDamageToMonster1(monster, totalDamage);
+        LogDamageToMonster(monster, totalDamage);
     }
 
     private void LogDamageToMonster(StoneMonster monster, float totalDamage)
@@ -172,7 +172,7 @@ public class MilitaryMissile : NetworkBehaviour
         StartCoroutine(DespawnAfterTimeout(0.1f));
     }
 
-    private void LogDamageToMonster1(SpaceshipMonster monster, float totalDamage)
+    private void LogDamageToMonster(SpaceshipMonster monster, float totalDamage)
     {
         GameObject shooterSpaceship = GameObject.Find(shooterName.ToString());
 

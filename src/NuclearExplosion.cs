@@ -89,11 +89,11 @@ public class NuclearExplosion : NetworkBehaviour
             Debug.Log($"[Damage] {isDamageApplied} applied to {hit.name}, Amount: {damageAmount}");
         }
 
-        // Check if it's a Sstonemonster
-        StoneMonster StoneMonster = hit.GetComponent<StoneMonster>();
-        if(StoneMonster != null)
+        // Check if it's a StoneMonster
+        StoneMonster stoneMonster = hit.GetComponent<StoneMonster>();
+        if(stoneMonster != null)
         {
-            bool isDamageApplied = StoneMonster.TakeDamage(damageAmount, shooterName.ToString());
+            bool isDamageApplied = stoneMonster.TakeDamage(damageAmount, shooterName.ToString());
             Debug.Log($"[Damage] {isDamageApplied} applied to {hit.name}, Amount: {damageAmount}");
         }
 
