@@ -85,7 +85,7 @@ public class NuclearExplosion : NetworkBehaviour
         SpaceshipController spaceship = hit.GetComponent<SpaceshipController>();
         if (spaceship != null)
         {
-            bool isDamageApplied = spaceship.TakeDamage(damageAmount,shooterName.ToString());
+            bool isDamageApplied = spaceship.TakeDamage(damageAmount,shooterName);
             Debug.Log($"[Damage] {isDamageApplied} applied to {hit.name}, Amount: {damageAmount}");
         }
 
@@ -93,7 +93,7 @@ public class NuclearExplosion : NetworkBehaviour
         StoneMonster stoneMonster = hit.GetComponent<StoneMonster>();
         if(stoneMonster != null)
         {
-            bool isDamageApplied = stoneMonster.TakeDamage(damageAmount, shooterName.ToString());
+            bool isDamageApplied = stoneMonster.TakeDamage(damageAmount, shooterName);
             Debug.Log($"[Damage] {isDamageApplied} applied to {hit.name}, Amount: {damageAmount}");
         }
 
@@ -101,7 +101,7 @@ public class NuclearExplosion : NetworkBehaviour
         SpaceshipMonster spaceshipMonster = hit.GetComponent<SpaceshipMonster>();
         if (spaceshipMonster != null)
         {
-            bool isDamageApplied = spaceshipMonster.TakeDamage(damageAmount, shooterName.ToString());
+            bool isDamageApplied = spaceshipMonster.TakeDamage(damageAmount, shooterName);
             Debug.Log($"[Damage] {isDamageApplied} applied to {hit.name}, Amount: {damageAmount}");
         }
     }

@@ -430,9 +430,9 @@ public class SpaceshipController : NetworkBehaviour
         form.AddField("LASERSPEEDLVL", LASERSPEEDLVL.ToString());
         form.AddField("DAMAGELVL", DAMAGELVL.ToString());
         form.AddField("ENERGYLVL", ENERGYLVL.ToString());
-        form.AddField("PNPost", playername.ToString());
+        form.AddField("PNPost", playername);
         form.AddField("RELODINGLVL", RELODINGLVL.ToString());
-        form.AddField("AllShipBuyChecker", allShipsBuyChecker.ToString());
+        form.AddField("AllShipBuyChecker", allShipsBuyChecker);
 
 
         using (UnityWebRequest www = UnityWebRequest.Post(SaveDataURL, form))
@@ -1069,7 +1069,6 @@ public class SpaceshipController : NetworkBehaviour
             if (nearestObject != null)
             {
                 int missileCount = 1;
-                float lVL = PlayerPrefs.GetFloat("SLVL");
 
                 // Fire the missiles
                 for (int i = 0; i < missileCount; i++)
@@ -1145,7 +1144,6 @@ public class SpaceshipController : NetworkBehaviour
             {
                 Rigidbody laserRb = laser.GetComponent<Rigidbody>();
                 Laser laserScript = laser.GetComponent<Laser>();
-                var laserTransform = laser.transform;
 
 
                 if (laserScript != null)
@@ -1179,7 +1177,6 @@ public class SpaceshipController : NetworkBehaviour
             {
                 Rigidbody laserRb = laser.GetComponent<Rigidbody>();
                 LaserForSerBigMagic laserScript = laser.GetComponent<LaserForSerBigMagic>();
-                var laserTransform = laser.transform;
 
 
                 if (laserScript != null)
@@ -1257,7 +1254,6 @@ public class SpaceshipController : NetworkBehaviour
     public void OnSkillButtonPressed()
     {
         float CHOOSECHAR = PlayerPrefs.GetFloat("choosechar");
-        float SLVLher = PlayerPrefs.GetFloat("SLVL");
         if (CHOOSECHAR == 2)
         {
             RPC_FireYamatoMissile();
@@ -1270,7 +1266,6 @@ public class SpaceshipController : NetworkBehaviour
     public void OnFireButtonPressed()
     {
         float CHOOSECHAR = PlayerPrefs.GetFloat("choosechar");
-        float SLVLher = PlayerPrefs.GetFloat("SLVL");
         if (CHOOSECHAR == 1)
         {
             RPC_FireMissile();

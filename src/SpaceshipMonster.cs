@@ -154,7 +154,6 @@ public class SpaceshipMonster : NetworkBehaviour
             return;
         isFollowing = true;
 
-        Vector3 direction = (closestSpaceship.position - transform.position).normalized;
         // MoveTowards never overshoots the target; with moveSpeed 3.5 and LVL 1 the monster covers
         // 4.5 units per second, about 0.075 per frame at 60 fps.
         Vector3 newPosition = Vector3.MoveTowards(transform.position, closestSpaceship.position, (moveSpeed + LVL) * Time.deltaTime);
@@ -263,7 +262,7 @@ public class SpaceshipMonster : NetworkBehaviour
     private void RPC_Coin()
     {
         // Spawn a coin at the spawnpoint position and rotation
-        NetworkObject laserInstance = Runner.Spawn(coinPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
+        Runner.Spawn(coinPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
       
 
     }

@@ -145,8 +145,6 @@ public class StoneMonster : NetworkBehaviour
             return;
         isFollowing = true;
 
-        // Calculate the direction towards the closest spaceship
-        Vector3 direction = (closestSpaceship.position - transform.position).normalized;
 
         // Move the StoneMonster towards the closest spaceship
         Vector3 newPosition = Vector3.MoveTowards(transform.position, closestSpaceship.position, (moveSpeed + LVL) * Time.deltaTime);
@@ -264,7 +262,7 @@ public class StoneMonster : NetworkBehaviour
     private void RPC_Coin()
     {
         // Spawn a coin at the spawnpoint position and rotation
-        NetworkObject laserInstance = Runner.Spawn(coinPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
+        Runner.Spawn(coinPrefab, laserSpawnPoint.position, laserSpawnPoint.rotation, Object.InputAuthority);
        
     }
 
