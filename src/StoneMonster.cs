@@ -145,7 +145,6 @@ public class StoneMonster : NetworkBehaviour
             return;
         isFollowing = true;
 
-
         // Move the StoneMonster towards the closest spaceship
         Vector3 newPosition = Vector3.MoveTowards(transform.position, closestSpaceship.position, (moveSpeed + LVL) * Time.deltaTime);
         // The position is sent first with the rotation left from the previous frame; the turn

@@ -106,7 +106,7 @@ public class ShotsAndEnemiesTests
     {
         SpaceshipController ship = Play.Match(0, 1);
         Play.Do("look 3 0 10");
-        Assert.InRange(ship.transform.eulerAngles.y, 20f, 90f);
+        Assert.InRange(ship.transform.rotation.eulerAngles.y, 20f, 90f);
         SpaceshipMonster ahead = Play.Ahead(ship, 50);
         StoneMonster alongZ = Monster<StoneMonster>("StoneMonster", ship.laserSpawnPoint.position + new Vector3(0, 0, 50), 1);
         ahead.enabled = alongZ.enabled = false;

@@ -57,7 +57,7 @@ public class SmallComponentsTests
     {
         Play.Scene(0);
         Play.Do("add RotateObject", "wait 1");
-        Vector3 angles = Play.Live<RotateObject>().transform.eulerAngles;
+        Vector3 angles = Play.Live<RotateObject>().transform.rotation.eulerAngles;
         Assert.InRange(angles.x, 8f, 12f);
         Assert.InRange(angles.y, 19f, 24f);
         Assert.InRange(angles.z, 4f, 9f);

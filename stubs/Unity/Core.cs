@@ -436,11 +436,6 @@ namespace UnityEngine
             set { localRotationField = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-        }
-
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
